@@ -63,52 +63,52 @@ namespace EldeRio
                 }
                 if (drLimit["LIMITTREE"].ToString() == "FX/Derivatives")
                 {
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Borrower", aCodeLanguage), "#Borrower#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("LimitType", aCodeLanguage), "#LimitType#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Borrower", aCodeLanguage), "#Borrower#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("LimitType", aCodeLanguage), "#LimitType#" });
                     if (bOldConds)
-                        dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("OldConditions", aCodeLanguage), cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Yes", aCodeLanguage) });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("System", aCodeLanguage), "#System#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Product", aCodeLanguage), "#Product#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Amount", aCodeLanguage), "#Amount#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Purpose", aCodeLanguage), "#Purpose#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Collateral", aCodeLanguage), "#Collateral#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Covenants", aCodeLanguage), "#Covenants#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("MTMLoss", aCodeLanguage), "#MTMLoss#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#" });
+                        dtTac.Rows.Add(new object[] { DataCore.GetString("OldConditions", aCodeLanguage), DataCore.GetString("Yes", aCodeLanguage) });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("System", aCodeLanguage), "#System#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Product", aCodeLanguage), "#Product#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Amount", aCodeLanguage), "#Amount#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Purpose", aCodeLanguage), "#Purpose#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Collateral", aCodeLanguage), "#Collateral#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Covenants", aCodeLanguage), "#Covenants#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("MTMLoss", aCodeLanguage), "#MTMLoss#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#" });
                 }
                 else
                 {
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Borrower", aCodeLanguage), "#Borrower#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("LimitType", aCodeLanguage), "#LimitType#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Borrower", aCodeLanguage), "#Borrower#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("LimitType", aCodeLanguage), "#LimitType#" });
                     if (bOldConds)
-                        dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("OldConditions", aCodeLanguage), cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Yes", aCodeLanguage) });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("System", aCodeLanguage), "#System#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("CommittedUncommitted", aCodeLanguage), "#CommittedUncommitted#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("DrawingAs", aCodeLanguage), "#DrawingAs#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("DrawdownDetails", aCodeLanguage), "#DrawdownDetails#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Amount", aCodeLanguage), "#Amount#" });
+                        dtTac.Rows.Add(new object[] { DataCore.GetString("OldConditions", aCodeLanguage), DataCore.GetString("Yes", aCodeLanguage) });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("System", aCodeLanguage), "#System#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("CommittedUncommitted", aCodeLanguage), "#CommittedUncommitted#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("DrawingAs", aCodeLanguage), "#DrawingAs#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("DrawdownDetails", aCodeLanguage), "#DrawdownDetails#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Amount", aCodeLanguage), "#Amount#" });
                     if (bIsFrame)
-                        dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Variable", aCodeLanguage), "#Variable#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Purpose", aCodeLanguage), "#Purpose#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("RepaymentPrincipal", aCodeLanguage), "#RepaymentPrincipal#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("RepaymentInterest", aCodeLanguage), "#RepaymentInterest#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Pricing", aCodeLanguage), "#Pricing#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("BGPricing", aCodeLanguage), "#BGPricing#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("FlatFee", aCodeLanguage), "#FlatFee#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("CommittmentFee", aCodeLanguage), "#CommittmentFee#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("AdministrationFee", aCodeLanguage), "#AdministrationFee#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("OtherFees", aCodeLanguage), "#OtherFees#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Collateral", aCodeLanguage), "#Collateral#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("ConditionsPrecedent", aCodeLanguage), "#ConditionsPrecedent#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Covenants", aCodeLanguage), "#Covenants#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Documentation", aCodeLanguage), "#Documentation#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#" });
+                        dtTac.Rows.Add(new object[] { DataCore.GetString("Variable", aCodeLanguage), "#Variable#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Purpose", aCodeLanguage), "#Purpose#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("RepaymentPrincipal", aCodeLanguage), "#RepaymentPrincipal#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("RepaymentInterest", aCodeLanguage), "#RepaymentInterest#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Pricing", aCodeLanguage), "#Pricing#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("BGPricing", aCodeLanguage), "#BGPricing#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("FlatFee", aCodeLanguage), "#FlatFee#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("CommittmentFee", aCodeLanguage), "#CommittmentFee#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("AdministrationFee", aCodeLanguage), "#AdministrationFee#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("OtherFees", aCodeLanguage), "#OtherFees#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Collateral", aCodeLanguage), "#Collateral#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("ConditionsPrecedent", aCodeLanguage), "#ConditionsPrecedent#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Covenants", aCodeLanguage), "#Covenants#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Documentation", aCodeLanguage), "#Documentation#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#" });
                 }
                 aDocx.AddTable("TAC.TEMPL", "TAC", dtTac);
                 aDocx.AddText("TAC", "");
@@ -281,18 +281,18 @@ namespace EldeRio
                         aDocx.SubstituteText("Covenants", GetLimitCovenants(aDb, DataCore.GetLimitCovenants(aDb, lIdDocumentItem, aCodeLanguage), dtPartners, aCodeLanguage));
                     if (dtShifts.Select("COLUMNNAME = 'IDLAW' AND IDSHIFTTYPE = 1").Length > 0 || dtShifts.Select("COLUMNNAME = 'IDLANGUAGE' AND IDSHIFTTYPE = 1").Length > 0)
                     {
-                        String str = "[TACb]" + cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Law", aCodeLanguage) + drLimit["LAW"].ToString() + ", " + cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Language", aCodeLanguage) + drLimit["LANGUAGE"].ToString() + "[N] (originally ";
+                        String str = "[TACb]" + DataCore.GetString("Law", aCodeLanguage) + drLimit["LAW"].ToString() + ", " + DataCore.GetString("Language", aCodeLanguage) + drLimit["LANGUAGE"].ToString() + "[N] (originally ";
                         if (dtShifts.Select("COLUMNNAME = 'IDLAW' AND IDSHIFTTYPE = 1").Length > 0 && dtShifts.Select("COLUMNNAME = 'IDLANGUAGE' AND IDSHIFTTYPE = 1").Length > 0)
-                            str += cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Law", aCodeLanguage) + DataCore.GetListItemName(aDb, "C_LAW", Convert.ToInt64(dtShifts.Select("COLUMNNAME = 'IDLAW' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]), aCodeLanguage) + ", " + cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Language", aCodeLanguage) + DataCore.GetListItemName(aDb, "C_LANG", Convert.ToInt64(dtShifts.Select("COLUMNNAME = 'IDLANGUAGE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]), aCodeLanguage);
+                            str += DataCore.GetString("Law", aCodeLanguage) + DataCore.GetListItemName(aDb, "C_LAW", Convert.ToInt64(dtShifts.Select("COLUMNNAME = 'IDLAW' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]), aCodeLanguage) + ", " + DataCore.GetString("Language", aCodeLanguage) + DataCore.GetListItemName(aDb, "C_LANG", Convert.ToInt64(dtShifts.Select("COLUMNNAME = 'IDLANGUAGE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]), aCodeLanguage);
                         else if (dtShifts.Select("COLUMNNAME = 'IDLAW' AND IDSHIFTTYPE = 1").Length > 0)
-                            str += cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Law", aCodeLanguage) + DataCore.GetListItemName(aDb, "C_LAW", Convert.ToInt64(dtShifts.Select("COLUMNNAME = 'IDLAW' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]), aCodeLanguage) + ", " + cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Language", aCodeLanguage) + drLimit["LANGUAGE"].ToString();
+                            str += DataCore.GetString("Law", aCodeLanguage) + DataCore.GetListItemName(aDb, "C_LAW", Convert.ToInt64(dtShifts.Select("COLUMNNAME = 'IDLAW' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]), aCodeLanguage) + ", " + DataCore.GetString("Language", aCodeLanguage) + drLimit["LANGUAGE"].ToString();
                         else
-                            str += cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Law", aCodeLanguage) + drLimit["LAW"].ToString() + ", " + cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Language", aCodeLanguage) + DataCore.GetListItemName(aDb, "C_LANG", Convert.ToInt64(dtShifts.Select("COLUMNNAME = 'IDLANGUAGE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]), aCodeLanguage);
+                            str += DataCore.GetString("Law", aCodeLanguage) + drLimit["LAW"].ToString() + ", " + DataCore.GetString("Language", aCodeLanguage) + DataCore.GetListItemName(aDb, "C_LANG", Convert.ToInt64(dtShifts.Select("COLUMNNAME = 'IDLANGUAGE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]), aCodeLanguage);
                         str += ")";
                         aDocx.SubstituteText("Documentation", str);
                     }
                     else
-                        aDocx.SubstituteText("Documentation", cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Law", aCodeLanguage) + drLimit["LAW"].ToString() + ", " + cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Language", aCodeLanguage) + drLimit["LANGUAGE"].ToString());
+                        aDocx.SubstituteText("Documentation", DataCore.GetString("Law", aCodeLanguage) + drLimit["LAW"].ToString() + ", " + DataCore.GetString("Language", aCodeLanguage) + drLimit["LANGUAGE"].ToString());
                     if (DataCore.GetLimitAttrGroupsShifts2(aDb, lIdDocumentItem, "'C_TC_OT1'", "'XXX'", 1, aCodeLanguage, out dtLimitAttrGroupsTimes, out dtLimitAttrGroupsLawAndLang, out dtLimitAttrGroupsFees))
                         aDocx.SubstituteText("OtherConditions", GetShiftLimitAttributes(aDb, null, DataCore.GetOthAttrGroups(aDb, lIdDocumentItem, aCodeLanguage), dtPartners, dtLimitAttrGroupsTimes, dtPartnerShifts, dtLimitAttrGroupsLawAndLang, dtLimitAttrGroupsFees, aCodeLanguage, lIdDocumentItem));
                     else

@@ -1,14 +1,11 @@
 using cz.belletix.db;
-using cz.belletix.office;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data;
-using cz.belletix.DatabaseManager;
 using System.Collections;
 using RB.Isor.Common.Pdf;
-using LibOpenXML;
 
 namespace EldeRio
 {

@@ -1,4 +1,3 @@
-using cz.belletix.ISRCorporateWeb;
 using cz.belletix.db;
 using System;
 using System.Collections;
@@ -9,8 +8,6 @@ using System.Linq;
 using System.Net.Mail;
 using System.Text;
 using EldeRio;
-using Utils;
-using Format2 = cz.belletix.ISRCorporateWeb.Format2;
 
 namespace EldeRio
 {
@@ -126,11 +123,11 @@ namespace EldeRio
       Queue lPdfDocuments = new Queue();
       lPdfDocuments.Enqueue(lDocPdfCont);
 
-      byte[] lForbPdf = RB.Isor.Common.Pdf.PdfUtils.PrintWordFileToPdf(cz.belletix.ISRCorporateWeb.docx.CreateForbearance(aDb, aIdFolder, aIdApprovalProcedure, aCodeLanguage));
+      byte[] lForbPdf = RB.Isor.Common.Pdf.PdfUtils.PrintWordFileToPdf(CreditLimitPurposeFormatter.CreateForbearance(aDb, aIdFolder, aIdApprovalProcedure, aCodeLanguage));
       if (lForbPdf.Length != 0)
         lPdfDocuments.Enqueue(lForbPdf);
 
-      byte[] lDocCombinedCont = PdfPrinter.MergePdfDocuments(lPdfDocuments);
+      byte[] lDocCombinedCont = MergePdfDocuments(lPdfDocuments, aDeleteTemps);
 
       return lDocCombinedCont;
 		}

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.ServiceProcess;
-using cz.belletix.ISRCorporateWeb;
 using cz.belletix.db;
 using RB.Isor.Common.Pdf;
 
@@ -80,7 +79,7 @@ namespace EldeRio
 				
 					// CoverSheetOverview (dočasně)
 					if (mLogging) mLog.Write(" * Generate CoverSheetOverview");
-					lBytes = PdfUtils.PrintWordFileToPdf(docx.CreateCYRENORExportPartForPdf(mDb_ESSRCB, mDb_WF, er.IdFolder, er.IdApprovalProcedure, tAppTempDir, "ENG", ApprovalDate));
+					lBytes = PdfUtils.PrintWordFileToPdf(CreditLimitPurposeFormatter.CreateCYRENORExportPartForPdf(mDb_ESSRCB, mDb_WF, er.IdFolder, er.IdApprovalProcedure, tAppTempDir, "ENG", ApprovalDate));
 					if (lBytes != null) lExportQueue.Enqueue(lBytes);
 
 					// Upozorneni na prekroceni US

@@ -5,7 +5,6 @@ using System.Security;
 using System.Text;
 using cz.belletix.db;
 using cz.belletix.ISRCorporateBase;
-using cz.belletix.ISRCorporateWeb;
 using System.Linq;
 
 namespace EldeRio
@@ -138,10 +137,10 @@ namespace EldeRio
                                 s.Append(aShifts.Select("COLUMNNAME = 'SPECREFCREDIT' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString());
                             else
                                 s.Append(aLimit["SPECREFCREDIT"].ToString());
-                            if (aLimit["IDREFINPURPREL"] != DBNull.Value && Lib.GetListItemCode(aDb, "C_TC_REFINPREL", Convert.ToInt64(aLimit["IDREFINPURPREL"]), aCodeLanguage) == "C_TC_REFINPREL_01")
+                            if (aLimit["IDREFINPURPREL"] != DBNull.Value && DataCore.GetListItemCode(aDb, "C_TC_REFINPREL", Convert.ToInt64(aLimit["IDREFINPURPREL"])) == "C_TC_REFINPREL_01")
                             {
                                 s.Append("\n");
-                                s.Append(LocalizedResources.GetString("Limit_SpecOtherDrawdown", aCodeLanguage) + ":");
+                                s.Append(DataCore.GetString("Limit_SpecOtherDrawdown", aCodeLanguage) + ":");
                                 if (aShifts.Select("COLUMNNAME = 'SPECOTHERDRAWDOWN' AND IDSHIFTTYPE = " + aShiftType.ToString()).Length > 0)
                                     s.Append(aShifts.Select("COLUMNNAME = 'SPECOTHERDRAWDOWN' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString());
                                 else
@@ -286,10 +285,10 @@ namespace EldeRio
                                     s.Append(aShifts.Select("COLUMNNAME = 'SPECREFCREDIT' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString());
                                 else
                                     s.Append(aLimit["SPECREFCREDIT"].ToString());
-                                if (aLimit["IDREFINPURPREL"] != DBNull.Value && Lib.GetListItemCode(aDb, "C_TC_REFINPREL", Convert.ToInt64(aLimit["IDREFINPURPREL"]), aCodeLanguage) == "C_TC_REFINPREL_01")
+                                if (aLimit["IDREFINPURPREL"] != DBNull.Value && DataCore.GetListItemCode(aDb, "C_TC_REFINPREL", Convert.ToInt64(aLimit["IDREFINPURPREL"])) == "C_TC_REFINPREL_01")
                                 {
                                     s.Append("\n");
-                                    s.Append(LocalizedResources.GetString("Limit_SpecOtherDrawdown", aCodeLanguage) + ":");
+                                    s.Append(DataCore.GetString("Limit_SpecOtherDrawdown", aCodeLanguage) + ":");
                                     if (aShifts.Select("COLUMNNAME = 'SPECOTHERDRAWDOWN' AND IDSHIFTTYPE = " + aShiftType.ToString()).Length > 0)
                                         s.Append(aShifts.Select("COLUMNNAME = 'SPECOTHERDRAWDOWN' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString());
                                     else

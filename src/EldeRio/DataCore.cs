@@ -5,7 +5,6 @@ using System.Text;
 using System.Reflection;
 
 using cz.belletix.db;
-using RM;
 using RB.Isor.Common.Lists;
 using RB.Isor.Common.Services;
 using System.Resources;

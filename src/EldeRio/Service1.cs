@@ -4,7 +4,6 @@ using System.ServiceProcess;
 using System.Configuration;
 using System.IO;
 using cz.belletix.db;
-using cz.belletix.ISRCorporateWeb;
 
 namespace EldeRio
 {

@@ -3,11 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using cz.belletix.db;
-using Nn.Common.Shared;
-using Nn.Common.Utility;
-using Nn.Common.Pdf;
-using Nn.Common.ExcelUtility;
-using Nn.Common.ExtCustomLogger;
 
 namespace EldeRio
 {
@@ -24,7 +19,7 @@ namespace EldeRio
                                      ? DataCore.GetApprovedDocumentId(aDb, aIdFolder, aIdApprovalProcedure, "C_EXEC/001" )
                                      : DataCore.GetFolderDocumentId( aDb, aIdFolder, false, "C_EXEC/001")
                                   );
-            cz.belletix.ISRCorporateBase.isrExecutiveSummary mSynopsis = new cz.belletix.ISRCorporateBase.isrExecutiveSummary(aDb, idDocSynopsis, aCodeLanguage);
+            isrExecutiveSummary mSynopsis = new isrExecutiveSummary(aDb, idDocSynopsis, aCodeLanguage);
 
             System.Data.DataTable dt1 = DataCore.GetApprovalProcedureInfo(aDb, aIdApprovalProcedure);
             string strIdFolder = DataCore.GetFolderCode(aDb, aIdFolder) + ", "
@@ -80,50 +75,50 @@ namespace EldeRio
 
                 if (dr["LIMITTREE"].ToString() == "FX/Derivatives")
                 {
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Borrower", aCodeLanguage), "#Borrower#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("LimitType", aCodeLanguage), "#LimitType#" });
-                    if (isOldConditions) dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("OldConditions", aCodeLanguage), cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Yes", aCodeLanguage) });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("System", aCodeLanguage), "#System#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Product", aCodeLanguage), "#Product#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Amount", aCodeLanguage), "#Amount#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Purpose", aCodeLanguage), "#Purpose#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Collateral", aCodeLanguage), "#Collateral#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Covenants", aCodeLanguage), "#Covenants#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("MTMLoss", aCodeLanguage), "#MTMLoss#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Borrower", aCodeLanguage), "#Borrower#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("LimitType", aCodeLanguage), "#LimitType#" });
+                    if (isOldConditions) dtTac.Rows.Add(new object[] { DataCore.GetString("OldConditions", aCodeLanguage), DataCore.GetString("Yes", aCodeLanguage) });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("System", aCodeLanguage), "#System#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Product", aCodeLanguage), "#Product#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Amount", aCodeLanguage), "#Amount#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Purpose", aCodeLanguage), "#Purpose#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Collateral", aCodeLanguage), "#Collateral#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Covenants", aCodeLanguage), "#Covenants#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("MTMLoss", aCodeLanguage), "#MTMLoss#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#" });
 
                 }
                 else
                 {
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Borrower", aCodeLanguage), "#Borrower#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("LimitType", aCodeLanguage), "#LimitType#" });
-                    if (isOldConditions) dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("OldConditions", aCodeLanguage), cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Yes", aCodeLanguage) });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("System", aCodeLanguage), "#System#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("CommittedUncommitted", aCodeLanguage), "#CommittedUncommitted#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("DrawingAs", aCodeLanguage), "#DrawingAs#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("DrawdownDetails", aCodeLanguage), "#DrawdownDetails#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Amount", aCodeLanguage), "#Amount#" });
-                    if (isFrame) dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Variable", aCodeLanguage), "#Variable#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Purpose", aCodeLanguage), "#Purpose#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("RepaymentPrincipal", aCodeLanguage), "#RepaymentPrincipal#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("RepaymentInterest", aCodeLanguage), "#RepaymentInterest#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Pricing", aCodeLanguage), "#Pricing#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("BGPricing", aCodeLanguage), "#BGPricing#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("FlatFee", aCodeLanguage), "#FlatFee#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("CommittmentFee", aCodeLanguage), "#CommittmentFee#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("AdministrationFee", aCodeLanguage), "#AdministrationFee#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("OtherFees", aCodeLanguage), "#OtherFees#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Collateral", aCodeLanguage), "#Collateral#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("ConditionsPrecedent", aCodeLanguage), "#ConditionsPrecedent#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Covenants", aCodeLanguage), "#Covenants#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Documentation", aCodeLanguage), "#Documentation#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#" });
-                    dtTac.Rows.Add(new object[] { cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Borrower", aCodeLanguage), "#Borrower#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("LimitType", aCodeLanguage), "#LimitType#" });
+                    if (isOldConditions) dtTac.Rows.Add(new object[] { DataCore.GetString("OldConditions", aCodeLanguage), DataCore.GetString("Yes", aCodeLanguage) });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("System", aCodeLanguage), "#System#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("CommittedUncommitted", aCodeLanguage), "#CommittedUncommitted#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("DrawingAs", aCodeLanguage), "#DrawingAs#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("DrawdownDetails", aCodeLanguage), "#DrawdownDetails#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Amount", aCodeLanguage), "#Amount#" });
+                    if (isFrame) dtTac.Rows.Add(new object[] { DataCore.GetString("Variable", aCodeLanguage), "#Variable#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Purpose", aCodeLanguage), "#Purpose#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("RepaymentPrincipal", aCodeLanguage), "#RepaymentPrincipal#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("RepaymentInterest", aCodeLanguage), "#RepaymentInterest#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Pricing", aCodeLanguage), "#Pricing#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("BGPricing", aCodeLanguage), "#BGPricing#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("FlatFee", aCodeLanguage), "#FlatFee#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("CommittmentFee", aCodeLanguage), "#CommittmentFee#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("AdministrationFee", aCodeLanguage), "#AdministrationFee#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("OtherFees", aCodeLanguage), "#OtherFees#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Collateral", aCodeLanguage), "#Collateral#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("ConditionsPrecedent", aCodeLanguage), "#ConditionsPrecedent#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Covenants", aCodeLanguage), "#Covenants#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("Documentation", aCodeLanguage), "#Documentation#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#" });
+                    dtTac.Rows.Add(new object[] { DataCore.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#" });
                 }
 
                 aDocx.AddTable("TAC.TEMPL", "TAC", dtTac);
@@ -180,8 +175,8 @@ namespace EldeRio
                     aDocx.SubstituteText("Collateral", GetLimitCollateralsNew(aDb, dtTacProducts, DataCore.GetLimitCollateralsTbl(aDb, limitId), aCodeLanguage, limitId));
                     aDocx.SubstituteText("ConditionsPrecedent", GetLimitAttributesNew(aDb, dtTacProducts, DataCore.GetLimitAttrGroupsNew(aDb, limitId, "'C_TC_1'", "'XXX'", aCodeLanguage), dtPartners, dicPartneNums, aCodeLanguage, limitId));
                     aDocx.SubstituteText("Covenants", GetLimitCovenantsNew(aDb, DataCore.GetLimitCovenants(aDb, limitId, aCodeLanguage), dtPartners, aCodeLanguage));
-                    aDocx.SubstituteText("Documentation", cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Law", aCodeLanguage) + dr["LAW"].ToString() + ", " +
-                      cz.belletix.ISRCorporateWeb.LocalizedResources.GetString("Language", aCodeLanguage) + dr["LANGUAGE"].ToString());
+                    aDocx.SubstituteText("Documentation", DataCore.GetString("Law", aCodeLanguage) + dr["LAW"].ToString() + ", " +
+                      DataCore.GetString("Language", aCodeLanguage) + dr["LANGUAGE"].ToString());
                     aDocx.SubstituteText("OtherConditions", GetLimitAttributesNew(aDb, null, DataCore.GetOthAttrGroups(aDb, limitId, aCodeLanguage), dtPartners, dicPartneNums, aCodeLanguage, limitId));
                     aDocx.SubstituteText("LendingPolicyDeviations", GetLendingPolicyDeviations(dr["LENDING"].ToString(), DataCore.GetLendingPolicyDeviations(aDb, limitId, aCodeLanguage)));
                 }

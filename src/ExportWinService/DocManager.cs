@@ -81,11 +81,11 @@ namespace EldeRio
       GetWord(SessionID).AddTable(TemplateName, PlaceMark, data.Tables[0], Header);
     }
 
-    public void AddTableRow(string SessionID, string PlaceMark, string[] Texts, DOCX.CellBorder[] Borders, bool CopyLastBorder) {
+    public void AddTableRow(string SessionID, string PlaceMark, string[] Texts, cz.belletix.OpenXML.LibXLSX.DOCX.CellBorder[] Borders, bool CopyLastBorder) {
       GetWord(SessionID).AddTableRow(PlaceMark, Texts, Borders, CopyLastBorder);
     }
 
-    public void AddTableRowShade(string SessionID, string PlaceMark, string[] Texts, DOCX.CellBorder[] Borders, bool CopyLastBorder, string Shade) {
+    public void AddTableRowShade(string SessionID, string PlaceMark, string[] Texts, cz.belletix.OpenXML.LibXLSX.DOCX.CellBorder[] Borders, bool CopyLastBorder, string Shade) {
       GetWord(SessionID).AddTableRowShade(PlaceMark, Texts, Borders, CopyLastBorder, Shade);
     }
 
@@ -101,7 +101,7 @@ namespace EldeRio
     public void AddText(string SessionID, string PlaceMark, params string[] Text) {
       GetWord(SessionID).AddText(PlaceMark, Text);
     }
-    public void AddText2(string SessionID, string PlaceMark, params DOCX.Paragraph[] Text) {
+    public void AddText2(string SessionID, string PlaceMark, params cz.belletix.OpenXML.LibXLSX.DOCX.Paragraph[] Text) {
       GetWord(SessionID).AddText(PlaceMark, Text);
     }
 

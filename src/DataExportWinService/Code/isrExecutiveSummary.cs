@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Utils;
 using cz.belletix.db;
 
 namespace EldeRio

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using CYRELIN.IW.ClassLibrary;
 using cz.belletix.OpenXML.LibXLSX;
 using cz.belletix.OpenXML.LibXLSX.DOCX;
 using RB.Isor.Common.ExcelUtility;
@@ -259,7 +258,7 @@ namespace EldeRio
             }
 
             /// Vyplnim header of Executive Summary
-            this.CreateExecutiveSummary(aDb, aIdFolder, aIdApprovalProcedure, lDocx, aLocal, aCodeLanguage);
+            CreateExecutiveSummary(aDb, aIdFolder, aIdApprovalProcedure, lDocx, aLocal, aCodeLanguage);
 
             FillExecutiveSummaryFromAnalyses(aDb, aIdFolder, aIdApprovalProcedure, lDocx, aDeleteTemps, aTmpPath, aCodeLanguage, aLog);
 
@@ -280,7 +279,7 @@ namespace EldeRio
             }
 
             /// Vyplnim header of Executive Summary
-            this.CreateExecutiveSummaryBigShift(aDb, aIdFolder, aIdApprovalProcedure, lDocx, aLocal, aCodeLanguage);
+            CreateExecutiveSummaryBigShift(aDb, aIdFolder, aIdApprovalProcedure, lDocx, aLocal, aCodeLanguage);
 
             FillExecutiveSummaryFromAnalyses(aDb, aIdFolder, aIdApprovalProcedure, lDocx, aDeleteTemps, aTmpPath, aCodeLanguage, aLog);
 
@@ -301,7 +300,7 @@ namespace EldeRio
             }
 
             /// Vyplnim header of Executive Summary
-            this.CreateExecutiveSummaryNew(aDb, aIdFolder, aIdApprovalProcedure, lDocx, aCodeLanguage);
+            CreateExecutiveSummaryNew(aDb, aIdFolder, aIdApprovalProcedure, lDocx, aCodeLanguage);
 
             FillExecutiveSummaryFromAnalyses(aDb, aIdFolder, aIdApprovalProcedure, lDocx, aDeleteTemps, aTmpPath, aCodeLanguage, aLog);
 

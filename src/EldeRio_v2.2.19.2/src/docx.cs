@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using cz.belletix.db;
 using cz.belletix.ISRCorporateBase;
-using cz.belletix.ISRCorporateWeb;
 using System.Data.OleDb;
 
 using RB.Isor.Common.Pdf;
@@ -83,53 +82,53 @@ namespace EldeRio
                 if (limitrow["LIMITTREE"].ToString() == "FX/Derivatives") {
                     // 13.5.2019 - 2.2.18.1 tbl FX/Derivatives
                     
-                    tac.Rows.Add(LocalizedResources.GetString("Borrower", aCodeLanguage), "#Borrower#");
-                    tac.Rows.Add(LocalizedResources.GetString("LimitType", aCodeLanguage), "#LimitType#");
+                    tac.Rows.Add(DataCore.GetString("Borrower", aCodeLanguage), "#Borrower#");
+                    tac.Rows.Add(DataCore.GetString("LimitType", aCodeLanguage), "#LimitType#");
                     if (oldConditions)
-                        tac.Rows.Add(LocalizedResources.GetString("OldConditions", aCodeLanguage), LocalizedResources.GetString("Yes", aCodeLanguage));
-                    tac.Rows.Add(LocalizedResources.GetString("System", aCodeLanguage), "#System#");
-                    tac.Rows.Add(LocalizedResources.GetString("Product", aCodeLanguage), "#Product#");
-                    tac.Rows.Add(LocalizedResources.GetString("Amount", aCodeLanguage), "#Amount#");
-                    tac.Rows.Add(LocalizedResources.GetString("Purpose", aCodeLanguage), "#Purpose#");
-                    tac.Rows.Add(LocalizedResources.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#");
-                    tac.Rows.Add(LocalizedResources.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#");
-                    tac.Rows.Add(LocalizedResources.GetString("Collateral", aCodeLanguage), "#Collateral#");
-                    tac.Rows.Add(LocalizedResources.GetString("Covenants", aCodeLanguage), "#Covenants#");
-                    tac.Rows.Add(LocalizedResources.GetString("MTMLoss", aCodeLanguage), "#MTMLoss#");
-                    tac.Rows.Add(LocalizedResources.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#");
-                    tac.Rows.Add(LocalizedResources.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#");
+                        tac.Rows.Add(DataCore.GetString("OldConditions", aCodeLanguage), DataCore.GetString("Yes", aCodeLanguage));
+                    tac.Rows.Add(DataCore.GetString("System", aCodeLanguage), "#System#");
+                    tac.Rows.Add(DataCore.GetString("Product", aCodeLanguage), "#Product#");
+                    tac.Rows.Add(DataCore.GetString("Amount", aCodeLanguage), "#Amount#");
+                    tac.Rows.Add(DataCore.GetString("Purpose", aCodeLanguage), "#Purpose#");
+                    tac.Rows.Add(DataCore.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#");
+                    tac.Rows.Add(DataCore.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#");
+                    tac.Rows.Add(DataCore.GetString("Collateral", aCodeLanguage), "#Collateral#");
+                    tac.Rows.Add(DataCore.GetString("Covenants", aCodeLanguage), "#Covenants#");
+                    tac.Rows.Add(DataCore.GetString("MTMLoss", aCodeLanguage), "#MTMLoss#");
+                    tac.Rows.Add(DataCore.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#");
+                    tac.Rows.Add(DataCore.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#");
 
                 } else { 
 
-                    tac.Rows.Add(LocalizedResources.GetString("Borrower", aCodeLanguage), "#Borrower#");
-                    tac.Rows.Add(LocalizedResources.GetString("LimitType", aCodeLanguage), "#LimitType#");
+                    tac.Rows.Add(DataCore.GetString("Borrower", aCodeLanguage), "#Borrower#");
+                    tac.Rows.Add(DataCore.GetString("LimitType", aCodeLanguage), "#LimitType#");
                     if (oldConditions)
-                        tac.Rows.Add(LocalizedResources.GetString("OldConditions", aCodeLanguage), LocalizedResources.GetString("Yes", aCodeLanguage));
-                    tac.Rows.Add(LocalizedResources.GetString("System", aCodeLanguage), "#System#");
-                    tac.Rows.Add(LocalizedResources.GetString("CommittedUncommitted", aCodeLanguage), "#CommittedUncommitted#");
-                    tac.Rows.Add(LocalizedResources.GetString("DrawingAs", aCodeLanguage), "#DrawingAs#");
-                    tac.Rows.Add(LocalizedResources.GetString("DrawdownDetails", aCodeLanguage), "#DrawdownDetails#");
-                    tac.Rows.Add(LocalizedResources.GetString("Amount", aCodeLanguage), "#Amount#");
+                        tac.Rows.Add(DataCore.GetString("OldConditions", aCodeLanguage), DataCore.GetString("Yes", aCodeLanguage));
+                    tac.Rows.Add(DataCore.GetString("System", aCodeLanguage), "#System#");
+                    tac.Rows.Add(DataCore.GetString("CommittedUncommitted", aCodeLanguage), "#CommittedUncommitted#");
+                    tac.Rows.Add(DataCore.GetString("DrawingAs", aCodeLanguage), "#DrawingAs#");
+                    tac.Rows.Add(DataCore.GetString("DrawdownDetails", aCodeLanguage), "#DrawdownDetails#");
+                    tac.Rows.Add(DataCore.GetString("Amount", aCodeLanguage), "#Amount#");
                     // 29.12.2017 - 1.38 - Variable sazby (rámce)
                     if(isFrameProduct)
-                        tac.Rows.Add(LocalizedResources.GetString("Variable", aCodeLanguage), "#Variable#");
-                    tac.Rows.Add(LocalizedResources.GetString("Purpose", aCodeLanguage), "#Purpose#");
-                    tac.Rows.Add(LocalizedResources.GetString("RepaymentPrincipal", aCodeLanguage), "#RepaymentPrincipal#");
-                    tac.Rows.Add(LocalizedResources.GetString("RepaymentInterest", aCodeLanguage), "#RepaymentInterest#");
-                    tac.Rows.Add(LocalizedResources.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#");
-                    tac.Rows.Add(LocalizedResources.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#");
-                    tac.Rows.Add(LocalizedResources.GetString("Pricing", aCodeLanguage), "#Pricing#");
-                    tac.Rows.Add(LocalizedResources.GetString("BGPricing", aCodeLanguage), "#BGPricing#");
-                    tac.Rows.Add(LocalizedResources.GetString("FlatFee", aCodeLanguage), "#FlatFee#");
-                    tac.Rows.Add(LocalizedResources.GetString("CommittmentFee", aCodeLanguage), "#CommittmentFee#");
-                    tac.Rows.Add(LocalizedResources.GetString("AdministrationFee", aCodeLanguage), "#AdministrationFee#");
-                    tac.Rows.Add(LocalizedResources.GetString("OtherFees", aCodeLanguage), "#OtherFees#");
-                    tac.Rows.Add(LocalizedResources.GetString("Collateral", aCodeLanguage), "#Collateral#");
-                    tac.Rows.Add(LocalizedResources.GetString("ConditionsPrecedent", aCodeLanguage), "#ConditionsPrecedent#");
-                    tac.Rows.Add(LocalizedResources.GetString("Covenants", aCodeLanguage), "#Covenants#");
-                    tac.Rows.Add(LocalizedResources.GetString("Documentation", aCodeLanguage), "#Documentation#");
-                    tac.Rows.Add(LocalizedResources.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#");
-                    tac.Rows.Add(LocalizedResources.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#");
+                        tac.Rows.Add(DataCore.GetString("Variable", aCodeLanguage), "#Variable#");
+                    tac.Rows.Add(DataCore.GetString("Purpose", aCodeLanguage), "#Purpose#");
+                    tac.Rows.Add(DataCore.GetString("RepaymentPrincipal", aCodeLanguage), "#RepaymentPrincipal#");
+                    tac.Rows.Add(DataCore.GetString("RepaymentInterest", aCodeLanguage), "#RepaymentInterest#");
+                    tac.Rows.Add(DataCore.GetString("AvailabilityPeriod", aCodeLanguage), "#AvailabilityPeriod#");
+                    tac.Rows.Add(DataCore.GetString("FinalMaturity", aCodeLanguage), "#FinalMaturity#");
+                    tac.Rows.Add(DataCore.GetString("Pricing", aCodeLanguage), "#Pricing#");
+                    tac.Rows.Add(DataCore.GetString("BGPricing", aCodeLanguage), "#BGPricing#");
+                    tac.Rows.Add(DataCore.GetString("FlatFee", aCodeLanguage), "#FlatFee#");
+                    tac.Rows.Add(DataCore.GetString("CommittmentFee", aCodeLanguage), "#CommittmentFee#");
+                    tac.Rows.Add(DataCore.GetString("AdministrationFee", aCodeLanguage), "#AdministrationFee#");
+                    tac.Rows.Add(DataCore.GetString("OtherFees", aCodeLanguage), "#OtherFees#");
+                    tac.Rows.Add(DataCore.GetString("Collateral", aCodeLanguage), "#Collateral#");
+                    tac.Rows.Add(DataCore.GetString("ConditionsPrecedent", aCodeLanguage), "#ConditionsPrecedent#");
+                    tac.Rows.Add(DataCore.GetString("Covenants", aCodeLanguage), "#Covenants#");
+                    tac.Rows.Add(DataCore.GetString("Documentation", aCodeLanguage), "#Documentation#");
+                    tac.Rows.Add(DataCore.GetString("OtherConditions", aCodeLanguage), "#OtherConditions#");
+                    tac.Rows.Add(DataCore.GetString("LendingPolicyDeviations", aCodeLanguage), "#LendingPolicyDeviations#");
                 }
                 aDocx.AddTable("TAC.TEMPL", "TAC", tac);
                 aDocx.AddText("TAC", "");
@@ -422,8 +421,8 @@ namespace EldeRio
 
                     //19.9.2016 - T473 - AddText "Documentation" (static)
                     aDocx.SubstituteText("Documentation",
-                        LocalizedResources.GetString("Law", aCodeLanguage) + limitrow["LAW"].ToString() +
-                        ", " + LocalizedResources.GetString("Language", aCodeLanguage) + limitrow["LANGUAGE"].ToString()
+                        DataCore.GetString("Law", aCodeLanguage) + limitrow["LAW"].ToString() +
+                        ", " + DataCore.GetString("Language", aCodeLanguage) + limitrow["LANGUAGE"].ToString()
                         );
 
                     //1.8.2016 - T473 - Others from ZALVOLOR_ZÁPIS_LIMITU_xxxxxxx

@@ -1,6 +1,4 @@
-using cz.belletix;
 using cz.belletix.db;
-using cz.belletix.ISRCorporateWeb;
 using System;
 using System.Data;
 using System.Text;
@@ -83,11 +81,11 @@ namespace EldeRio
                         if (aBold) lReturn.Append("[TACb]");
                         lReturn.Append(DataCore.GetString("Limit_SpecRefCredit", aCodeLanguage) + ":");
                         lReturn.Append(aLimit["SPECREFCREDIT"].ToString());
-                        if (ISRCorporateBase.Lib.GetListItemCode(aDb, "C_TC_REFINPREL", System.Convert.ToInt64(aLimit["IDREFINPURPREL"]), aCodeLanguage) == "C_TC_REFINPREL_01")
+                        if (DataCore.GetListItemCode(aDb, "C_TC_REFINPREL", System.Convert.ToInt64(aLimit["IDREFINPURPREL"])) == "C_TC_REFINPREL_01")
                         {
                             lReturn.Append("\n");
                             if (aBold) lReturn.Append("[TACb]");
-                            lReturn.Append(LocalizedResources.GetString("Limit_SpecOtherDrawdown", aCodeLanguage) + ":");
+                            lReturn.Append(DataCore.GetString("Limit_SpecOtherDrawdown", aCodeLanguage) + ":");
                             lReturn.Append(aLimit["SPECOTHERDRAWDOWN"].ToString());
                         }
                         break;

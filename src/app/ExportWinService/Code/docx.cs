@@ -8,11 +8,6 @@ using cz.belletix.db;
 using cz.belletix.OpenXML;
 using cz.belletix.OpenXML.LibXLSX;
 
-using AppData = cz.belletix.ISRCorporateWeb.AppData;
-using DataCore = cz.belletix.ISRCorporateWeb.DataCore;
-using ProcData = cz.belletix.ISRCorporateWeb.ProcData;
-using Format2 = cz.belletix.ISRCorporateWeb.Format2;
-using User = cz.belletix.ISRCorporateWeb.User;
 
 
 
@@ -46,7 +41,7 @@ namespace EldeRio
             lSb.Append(DataCore.GetListItemName(aDb, "C_TC_COVFREQ", Convert.ToInt64(lCovRow["IDCHECKFREQ"]), aCodeLanguage) + " ");
 
             if (DataCore.GetListItemCode(aDb, "C_TC_COVFREQ", Convert.ToInt64(lCovRow["IDCHECKFREQ"])) == "C_TC_CF5")
-              lSb.Append(cz.belletix.ISRCorporateWeb.Format2.DateToStringShortSafe(aDb, lCovRow["CHECKDATE"]) + " ");
+              lSb.Append(Format2.DateToStringShortSafe(aDb, lCovRow["CHECKDATE"]) + " ");
 
             else if (DataCore.GetListItemCode(aDb, "C_TC_COVFREQ", Convert.ToInt64(lCovRow["IDCHECKFREQ"])) == "C_TC_CF6" && lCovRow["CHECKFREQDESCR"] != DBNull.Value)
               lSb.Append(lCovRow["CHECKFREQDESCR"].ToString() + " ");
