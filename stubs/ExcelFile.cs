@@ -1,14 +1,49 @@
-// Stand-in for RB.Isor.Common.ExcelUtility.ExcelFile (the maker's Excel reader), on DocumentFormat.OpenXml.
+// Stand-in for RB.Isor.Common.ExcelUtility.ExcelFile (the maker's Excel reader), on DocumentFormat.OpenXml:
+// GetCellValue(sheet, column, row), all 1-based, sheet = position in the workbook; empty cell = "".
 using System;
+using System.Linq;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
 
 namespace RB.Isor.Common.ExcelUtility
 {
 	public class ExcelFile : IDisposable
 	{
-		public ExcelFile(string aPath) { throw new NotImplementedException("issue 6"); }
+		private readonly SpreadsheetDocument mDoc;
 
-		public string GetCellValue(int aSheet, int aColumn, int aRow) { throw new NotImplementedException("issue 6"); }
+		public ExcelFile(string aPath)
+		{
+			mDoc = SpreadsheetDocument.Open(aPath, false);
+		}
 
-		public void Dispose() { throw new NotImplementedException("issue 6"); }
+		public string GetCellValue(int aSheet, int aColumn, int aRow)
+		{
+			WorkbookPart lWb = mDoc.WorkbookPart;
+			Sheet lSheet = lWb.Workbook.Sheets.Elements<Sheet>().ElementAt(aSheet - 1);
+			Worksheet lWs = ((WorksheetPart)lWb.GetPartById(lSheet.Id)).Worksheet;
+			string lRef = ColumnName(aColumn) + aRow;
+			Cell lCell = lWs.Descendants<Cell>().FirstOrDefault(c => c.CellReference == lRef);
+			if (lCell == null)
+				return string.Empty;
+			if (lCell.DataType != null && lCell.DataType.Value == CellValues.InlineString)
+				return lCell.InlineString.InnerText;
+			string lValue = lCell.CellValue == null ? string.Empty : lCell.CellValue.Text;
+			if (lCell.DataType != null && lCell.DataType.Value == CellValues.SharedString)
+				return lWb.SharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().ElementAt(int.Parse(lValue)).InnerText;
+			return lValue;
+		}
+
+		private static string ColumnName(int aColumn)
+		{
+			string lName = string.Empty;
+			for (; aColumn > 0; aColumn = (aColumn - 1) / 26)
+				lName = (char)('A' + (aColumn - 1) % 26) + lName;
+			return lName;
+		}
+
+		public void Dispose()
+		{
+			mDoc.Dispose();
+		}
 	}
 }
