@@ -134,7 +134,7 @@ namespace EldeRio
 
 		//===============================================================================
 		public byte[] PrintOverSublimitToPdf(DBLib aDb, string aPath, long aIdFolder, long aIdApprovalProcedure, bool aDeleteTemps, string aCodeLanguage,  DateTime aDateForRate, Logger aLog) {
-			aLog.Write("PrintOverSublimitToPdf - získání dat - start");
+			if (aLog != null) aLog.Write("PrintOverSublimitToPdf - získání dat - start");
 
 			bool lApproved = DataCore.IsMainApprovalProcedureApproved(aDb, aIdApprovalProcedure);
 
@@ -156,7 +156,7 @@ namespace EldeRio
 			string lColumnsWidthString = lColumnWidth.ToString();
 			for (int i = 1; i < lColCount; i++)
 				lColumnsWidthString = lColumnsWidthString + "," + lLeftColumnWidth.ToString();
-			aLog.Write("PrintOverSublimitToPdf - získání dat - end");
+			if (aLog != null) aLog.Write("PrintOverSublimitToPdf - získání dat - end");
 
 			PDF.PDFDokument lPdfDoc = new PDF.PDFDokument(aPath + "Tmp.pdf", true, "LANDSCAPE", "N", "E");
 
@@ -272,7 +272,7 @@ namespace EldeRio
 					}
 				}
 			} catch (Exception e) {
-				aLog.Write("PrintOverSublimitToPdf - " + lHlaska + "\r\n" + e.Message);
+				if (aLog != null) aLog.Write("PrintOverSublimitToPdf - " + lHlaska + "\r\n" + e.Message);
 			}
       //--------------------------------------
 
@@ -360,14 +360,14 @@ namespace EldeRio
 				bool uploadDone = RB.Isor.Common.Services.FileStore.GetFile((int)lFileID, out aFileName, out iMimeType, out sMimeType, out lFileContent, out uploadDoneErrorMsg);
 				aFileName = Path.GetFileName(aFileName);
 
-				aLog.Write("File: (id:" + aIdUSDoc + ") " + aFileName + " / " + iMimeType);
+				if (aLog != null) aLog.Write("File: (id:" + aIdUSDoc + ") " + aFileName + " / " + iMimeType);
 
 				if (uploadDone)
 					return lFileContent;
 				else
-					aLog.Write("ERROR: " + (string.IsNullOrEmpty(uploadDoneErrorMsg) ? "" : uploadDoneErrorMsg));
+					if (aLog != null) aLog.Write("ERROR: " + (string.IsNullOrEmpty(uploadDoneErrorMsg) ? "" : uploadDoneErrorMsg));
 
-			} else { aLog.Write("ERROR:  Pro IDATTACHMENT: " + aIdUSDoc + " neexistuje IDFILESTORE "); }
+			} else if (aLog != null) { aLog.Write("ERROR:  Pro IDATTACHMENT: " + aIdUSDoc + " neexistuje IDFILESTORE "); }
 			return new byte[0];
 		}
 

@@ -1,0 +1,192 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using iTextSharp.text.pdf;
+using RB.Isor.Common.Pdf;
+using S = DocumentFormat.OpenXml.Spreadsheet;
+using W = DocumentFormat.OpenXml.Wordprocessing;
+using Xunit;
+
+namespace EldeRio.Tests
+{
+	public class PdfTests
+	{
+		[Fact]
+		public void ExportPartsMergeIntoOnePdfInOrder()
+		{
+			byte[] lWord = PdfUtils.PrintWordFileToPdf(Docx(Enumerable.Range(1, 70).Select(i => "Odstavec " + i).ToArray()));
+			byte[] lRegister = Register(60);
+			byte[] lSheet = PdfUtils.PrintExcelSheetToPdf(Xlsx(), 1);
+			Assert.Equal(2, new PdfReader(lWord).NumberOfPages);
+
+			byte[] lMerged = new ExportCore().MergePdfDocuments(new Queue(new[] { lWord, lRegister, lSheet }), true);
+
+			PdfReader lReader = new PdfReader(lMerged);
+			Assert.Equal(2 + 2 + 1, lReader.NumberOfPages);
+			Assert.Contains("Odstavec 1", Text(lMerged, 1));
+			Assert.Contains("Odstavec 70", Text(lMerged, 2));
+			Assert.Contains("Dlužník 1", Text(lMerged, 3));
+			Assert.Contains("Dlužník 60", Text(lMerged, 4));
+			Assert.Contains("Úvěr", Text(lMerged, 5));
+			// otocena stranka registru zustava na sirku
+			Assert.Equal(90, new PdfReader(lRegister).GetPageRotation(1));
+			Assert.True(lReader.GetPageSizeWithRotation(3).Width > lReader.GetPageSizeWithRotation(3).Height);
+			Assert.True(lReader.GetPageSizeWithRotation(1).Width < lReader.GetPageSizeWithRotation(1).Height);
+		}
+
+		[Fact]
+		public void WordFileCarriesParagraphsAndTableCellsInOrder()
+		{
+			string lText = Text(PdfUtils.PrintWordFileToPdf(Docx("Příliš žluťoučký kůň", "Závěr")), 1);
+
+			Assert.Matches("Příliš žluťoučký kůň\n.*Dlužník\n.*Částka\n.*Závěr", lText.Replace("\r", ""));
+		}
+
+		[Fact]
+		public void ExcelSheetCarriesCellValuesOfTheChosenSheet()
+		{
+			string lText = Text(PdfUtils.PrintExcelSheetToPdf(Xlsx(), 2), 1);
+
+			Assert.Contains("Sazba   3.5", lText);
+			Assert.Contains("Měna   EUR", lText);
+			Assert.DoesNotContain("Úvěr", lText);
+		}
+
+		[Fact]
+		public void FileToPdfByExtension()
+		{
+			byte[] lPdf = PdfUtils.PrintWordFileToPdf(Docx("Příloha"));
+
+			Assert.Same(lPdf, PdfUtils.PrintFileToPdf(lPdf, ".pdf"));
+			Assert.Contains("Příloha", Text(PdfUtils.PrintFileToPdf(Docx("Příloha"), ".DOCX"), 1));
+			Assert.Contains("Úvěr", Text(PdfUtils.PrintFileToPdf(Xlsx(), ".xlsx"), 1));
+			Assert.Empty(PdfUtils.PrintFileToPdf(new byte[0], ""));
+			Assert.Empty(PdfUtils.PrintWordFileToPdf(new byte[0]));
+			Assert.Empty(PdfUtils.PrintExcelSheetToPdf(new byte[0], 1));
+			Exception lEx = Assert.Throws<NotSupportedException>(() => PdfUtils.PrintFileToPdf(new byte[] { 1 }, ".odt"));
+			Assert.Contains(".odt", lEx.Message);
+		}
+
+		[Fact]
+		public void OverSublimitMarkupPrintsLandscapeTablesWithFooterOnEachPage()
+		{
+			byte[] lPdf = Register(60);
+
+			PdfReader lReader = new PdfReader(lPdf);
+			Assert.Equal(2, lReader.NumberOfPages);
+			Assert.True(lReader.GetPageSizeWithRotation(1).Width > lReader.GetPageSizeWithRotation(1).Height);
+			string lFirst = Text(lPdf, 1), lLast = Text(lPdf, 2);
+			Assert.Contains("Limit A&B", lFirst);
+			Assert.Contains("Sublimit\nčerpání", lFirst.Replace("\r", ""));
+			Assert.Contains("1 234,50", lFirst);
+			Assert.Contains("Dlužník 60", lLast);
+			Assert.Contains("Poznámka k registru", lLast);
+			Assert.Contains("F-1, 01.02.2024 - 03.04.2024", lFirst);
+			Assert.Contains("F-1, 01.02.2024 - 03.04.2024", lLast);
+		}
+
+		// registr sublimitu, jak ho sklada ExportCore.PrintOverSublimitToPdf
+		private static byte[] Register(int aDraws)
+		{
+			string lPath = Path.Combine(Path.GetTempPath(), "PdfTests" + Guid.NewGuid() + "Tmp.pdf");
+			StringBuilder lSb = new StringBuilder("<table rows=\"1\" cols=\"11\" width=\"100\" colwidths=\"20,8,8,8,8,8,8,8,8,8,8\">");
+			lSb.Append("<tr><td fontSize=\"7\" border-left=\"1\" border-top=\"1\" border-right=\"1\" colspan=\"2\"></td>");
+			lSb.Append("<td fontSize=\"7\" align=\"center\" border-top=\"1\" border-right=\"1\" colspan=\"2\">" + Format2.SafeStringForXml("Limit A&B") + "</td>");
+			lSb.Append(string.Concat(Enumerable.Repeat("<td></td>", 7)) + "</tr>");
+			lSb.Append("<tr><td border-left=\"1\" border-bottom=\"1\" border-right=\"1\" colspan=\"2\"></td>");
+			lSb.Append("<td fontSize=\"7\" align=\"center\" border-bottom=\"1\" border-right=\"1\">" + Format2.SafeStringForXml("Sublimit<br>čerpání".Replace("<br>", "\n")) + "</td>");
+			lSb.Append("<td fontSize=\"7\" align=\"center\" border-bottom=\"1\" border-right=\"1\">" + Format2.SafeStringForXml("") + "</td>");
+			lSb.Append(string.Concat(Enumerable.Repeat("<td></td>", 7)) + "</tr>");
+			for (int i = 1; i <= aDraws; i++) {
+				lSb.Append("<tr><td fontSize=\"7\" border-left=\"1\" border-bottom=\"1\" border-right=\"1\">" + Format2.SafeStringForXml("Dlužník " + i) + "</td>");
+				lSb.Append("<td fontSize=\"7\" border-right=\"1\" border-bottom=\"1\" valign=\"middle\" align=\"right\">1 234,50</td>");
+				lSb.Append("<td fontSize=\"7\" align=\"right\" valign=\"middle\" border-bottom=\"1\" border-right=\"1\">10,00</td><td fontSize=\"7\" align=\"right\" valign=\"middle\" border-bottom=\"1\" border-right=\"1\"></td>");
+				lSb.Append(string.Concat(Enumerable.Repeat("<td></td>", 7)) + "</tr>");
+			}
+			lSb.Append("</table>");
+			PDF.PDFDokument lDoc = new PDF.PDFDokument(lPath, true, "LANDSCAPE", "N", "E");
+			lDoc.PridejTabulku(new PDF.Tabulka(lSb.ToString(), 0));
+			lDoc.PridejTabulku(new PDF.Tabulka("<table rows=\"1\" cols=\"1\" width=\"100\" colwidths=\"100\"><tr><td fontSize=\"7\" colspan=\"4\">" + Format2.SafeStringForXml("Poznámka k registru") + "</td></tr></table>", 0));
+			lDoc.SetMargins(20, 20, 20, 20);
+			lDoc.Print("", "", "F-1, 01.02.2024 - 03.04.2024", "");
+			byte[] lPdf = File.ReadAllBytes(lPath);
+			File.Delete(lPath);
+			return lPdf;
+		}
+
+		private static byte[] Docx(params string[] aParagraphs)
+		{
+			using (MemoryStream lMs = new MemoryStream()) {
+				using (WordprocessingDocument lDoc = WordprocessingDocument.Create(lMs, WordprocessingDocumentType.Document)) {
+					W.Body lBody = new W.Body(new W.Paragraph(new W.Run(new W.Text(aParagraphs[0]))));
+					lBody.Append(new W.Table(new W.TableRow(Cell("Dlužník"), Cell("Částka"))));
+					lBody.Append(aParagraphs.Skip(1).Select(p => new W.Paragraph(new W.Run(new W.Text(p)))));
+					lDoc.AddMainDocumentPart().Document = new W.Document(lBody);
+				}
+				return lMs.ToArray();
+			}
+		}
+
+		private static W.TableCell Cell(string aText)
+		{
+			return new W.TableCell(new W.Paragraph(new W.Run(new W.Text(aText))));
+		}
+
+		// list 1: Úvěr (sdileny text) a cislo; list 2: Sazba, Mena (text v bunce)
+		private static byte[] Xlsx()
+		{
+			using (MemoryStream lMs = new MemoryStream()) {
+				using (SpreadsheetDocument lDoc = SpreadsheetDocument.Create(lMs, SpreadsheetDocumentType.Workbook)) {
+					WorkbookPart lWb = lDoc.AddWorkbookPart();
+					lWb.Workbook = new S.Workbook(new S.Sheets());
+					lWb.AddNewPart<SharedStringTablePart>().SharedStringTable = new S.SharedStringTable(new S.SharedStringItem(new S.Text("Úvěr")));
+					Sheet(lWb, 1, new S.Row(new S.Cell { DataType = S.CellValues.SharedString, CellValue = new S.CellValue("0") }, new S.Cell { CellValue = new S.CellValue("1000") }));
+					Sheet(lWb, 2, new S.Row(new S.Cell { DataType = S.CellValues.InlineString, InlineString = new S.InlineString(new S.Text("Sazba")) }, new S.Cell { CellValue = new S.CellValue("3.5") }),
+						new S.Row(new S.Cell { DataType = S.CellValues.InlineString, InlineString = new S.InlineString(new S.Text("Měna")) }, new S.Cell { DataType = S.CellValues.InlineString, InlineString = new S.InlineString(new S.Text("EUR")) }));
+				}
+				return lMs.ToArray();
+			}
+		}
+
+		private static void Sheet(WorkbookPart aWb, uint aId, params S.Row[] aRows)
+		{
+			WorksheetPart lWs = aWb.AddNewPart<WorksheetPart>();
+			lWs.Worksheet = new S.Worksheet(new S.SheetData(aRows));
+			aWb.Workbook.Sheets.Append(new S.Sheet { Id = aWb.GetIdOfPart(lWs), SheetId = aId, Name = "List" + aId });
+		}
+
+		// text stranky: retezce operatoru Tj po radcich, i z vnorenych formularu (slouceni);
+		// kody pisma Identity-H se prekladaji podle map ToUnicode v souboru
+		private static string Text(byte[] aPdf, int aPage)
+		{
+			PdfReader lReader = new PdfReader(aPdf);
+			Dictionary<int, char> lMap = new Dictionary<int, char>();
+			for (int i = 1; i < lReader.XrefSize; i++) {
+				PrStream lStream = lReader.GetPdfObject(i) as PrStream;
+				if (lStream == null)
+					continue;
+				foreach (Match m in Regex.Matches(Encoding.GetEncoding(28591).GetString(PdfReader.GetStreamBytes(lStream)), "<([0-9a-fA-F]{4})><([0-9a-fA-F]{4})><([0-9a-fA-F]{4})>"))
+					lMap[Convert.ToInt32(m.Groups[1].Value, 16)] = (char)Convert.ToInt32(m.Groups[3].Value, 16);
+			}
+			StringBuilder lContent = new StringBuilder(Encoding.GetEncoding(28591).GetString(lReader.GetPageContent(aPage)));
+			PdfDictionary lXObjects = lReader.GetPageN(aPage).GetAsDict(PdfName.Resources).GetAsDict(PdfName.Xobject);
+			if (lXObjects != null)
+				foreach (PdfName lKey in lXObjects.Keys)
+					lContent.Append(Encoding.GetEncoding(28591).GetString(PdfReader.GetStreamBytes((PrStream)PdfReader.GetPdfObject(lXObjects.Get(lKey)))));
+			StringBuilder lText = new StringBuilder();
+			foreach (Match m in Regex.Matches(lContent.ToString(), @"\(((?:\\.|[^\\)])*)\)\s*Tj")) {
+				string lRaw = Regex.Replace(m.Groups[1].Value, @"\\(.)", x => "nrtbf".Contains(x.Groups[1].Value) ? "\n\r\t\b\f"["nrtbf".IndexOf(x.Groups[1].Value)].ToString() : x.Groups[1].Value);
+				for (int i = 0; i < lRaw.Length; i++)
+					lText.Append(lMap.Count == 0 ? lRaw[i] : lMap[lRaw[i] * 256 + lRaw[++i]]);
+				lText.Append('\n');
+			}
+			return lText.ToString();
+		}
+	}
+}
