@@ -48,7 +48,7 @@ namespace RB.Isor.Common.Pdf
 		{
 			if (aContent == null || aContent.Length == 0)
 				return new byte[0];
-			switch ((aExtension ?? "").TrimStart('.').ToLowerInvariant()) {
+			switch (aExtension.TrimStart('.').ToLowerInvariant()) {
 				case "pdf":
 					return aContent;
 				case "docx":
