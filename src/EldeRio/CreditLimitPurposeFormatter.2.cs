@@ -76,54 +76,54 @@ namespace EldeRio {
                 if (aBasicInfoShifts.Select("COLUMNNAME = 'BOOKING_NEW' AND IDSHIFTTYPE = 1").Length > 0
                     && aBasicInfoShifts.Select("COLUMNNAME = 'IDLIMITCURRENCY' AND IDSHIFTTYPE = 1").Length > 0)
                     sb.Append("[TACb]" + Format2.NumberToString(aDb, aLimit) + " " + aCurrency
-                        + (aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2")) ? "\n" + aLimitRow["VariableDescr"].ToString() : "")
+                        + (aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + aLimitRow["VariableDescr"].ToString() : "")
                         + "[N] (originally " + Format2.NumberToString(aDb, aBasicInfoShifts.Select("COLUMNNAME = 'BOOKING_NEW' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]) + " "
                         + DataCore.GetCurrencyCode(aDb, Convert.ToInt64(aBasicInfoShifts.Select("COLUMNNAME = 'IDLIMITCURRENCY' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]))
                         + (aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length == 0
-                            && aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2")) ? "\n" + (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
+                            && aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
                             ? aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1")[0]["ORIGINALSVALUE"].ToString() : aLimitRow["VariableDescr"].ToString())
                             : aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length > 0
-                                && aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2"))
+                                && aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString())
                                     ? (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
                                     ? aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1")[0]["ORIGINALSVALUE"].ToString() : aLimitRow["VariableDescr"].ToString())
                                 : "") + ")");
                 else if (aBasicInfoShifts.Select("COLUMNNAME = 'BOOKING_NEW' AND IDSHIFTTYPE = 1").Length > 0)
                     sb.Append("[TACb]" + Format2.NumberToString(aDb, aLimit) + " " + aCurrency
-                        + (aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2")) ? "\n" + aLimitRow["VariableDescr"].ToString() : "")
+                        + (aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + aLimitRow["VariableDescr"].ToString() : "")
                         + "[N] (originally " + Format2.NumberToString(aDb, aBasicInfoShifts.Select("COLUMNNAME = 'BOOKING_NEW' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]) + " "
                         + aCurrency
                         + (aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length == 0
-                            && aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2")) ? "\n" + (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
+                            && aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
                             ? aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1")[0]["ORIGINALSVALUE"].ToString() : aLimitRow["VariableDescr"].ToString())
                             : aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length > 0
-                                && aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2"))
+                                && aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString())
                                     ? (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
                                     ? aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1")[0]["ORIGINALSVALUE"].ToString() : aLimitRow["VariableDescr"].ToString())
                                 : "") + ")");
                 else
                     sb.Append("[TACb]" + Format2.NumberToString(aDb, aLimit) + " " + aCurrency
-                        + (aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2")) ? "\n" + aLimitRow["VariableDescr"].ToString() : "")
+                        + (aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + aLimitRow["VariableDescr"].ToString() : "")
                         + "[N] (originally " + Format2.NumberToString(aDb, aLimit) + " "
                         + DataCore.GetCurrencyCode(aDb, Convert.ToInt64(aBasicInfoShifts.Select("COLUMNNAME = 'IDLIMITCURRENCY' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]))
                         + (aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length == 0
-                            && aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2")) ? "\n" + (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
+                            && aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
                             ? aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1")[0]["ORIGINALSVALUE"].ToString() : aLimitRow["VariableDescr"].ToString())
                             : aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length > 0
-                                && aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2"))
+                                && aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString())
                                     ? (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
                                     ? aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1")[0]["ORIGINALSVALUE"].ToString() : aLimitRow["VariableDescr"].ToString())
                                 : "") + ")");
             } else {
                 sb.Append(Format2.NumberToString(aDb, aLimit) + " " + aCurrency
-                    + (aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2")) ? "\n" + aLimitRow["VariableDescr"].ToString() : ""));
+                    + (aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + aLimitRow["VariableDescr"].ToString() : ""));
                 if (aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length > 0
                     && aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0)
                     sb.Append("[N] (originally " + Format2.NumberToString(aDb, aLimit) + " " + aCurrency
                         + (aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length == 0
-                            && aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2")) ? "\n" + (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
+                            && aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
                             ? aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1")[0]["ORIGINALSVALUE"].ToString() : aLimitRow["VariableDescr"].ToString())
                             : aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length > 0
-                                && aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2"))
+                                && aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString())
                                     ? (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
                                     ? aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1")[0]["ORIGINALSVALUE"].ToString() : aLimitRow["VariableDescr"].ToString())
                                 : "") + ")");

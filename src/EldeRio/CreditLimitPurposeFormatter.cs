@@ -86,7 +86,7 @@ namespace EldeRio
                                 s.Append(aShifts.Select("COLUMNNAME = 'SPECWORKS' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString() + "\n");
                             else
                                 s.Append(aLimit["SPECWORKS"].ToString() + "\n");
-                            s.Append(DataCore.GetString("Limit_SpecRE", aCodeLanguage) + ":");
+                            s.Append(DataCore.GetString("Limit_SpecRe", aCodeLanguage) + ":");
                             if (aShifts.Select("COLUMNNAME = 'SPECRE' AND IDSHIFTTYPE = " + aShiftType.ToString()).Length > 0)
                                 s.Append(aShifts.Select("COLUMNNAME = 'SPECRE' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString());
                             else
@@ -94,7 +94,7 @@ namespace EldeRio
                             break;
                         case "C_TC_PURPOSE_06":
                             s.Append("\n");
-                            s.Append(DataCore.GetString("Limit_SpecRE", aCodeLanguage) + ":");
+                            s.Append(DataCore.GetString("Limit_SpecRe", aCodeLanguage) + ":");
                             if (aShifts.Select("COLUMNNAME = 'SPECRE' AND IDSHIFTTYPE = " + aShiftType.ToString()).Length > 0)
                                 s.Append(aShifts.Select("COLUMNNAME = 'SPECRE' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString());
                             else
@@ -231,7 +231,7 @@ namespace EldeRio
                                     s.Append(aShifts.Select("COLUMNNAME = 'SPECWORKS' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString() + "\n");
                                 else
                                     s.Append(aLimit["SPECWORKS"].ToString() + "\n");
-                                s.Append(DataCore.GetString("Limit_SpecRE", aCodeLanguage) + ":");
+                                s.Append(DataCore.GetString("Limit_SpecRe", aCodeLanguage) + ":");
                                 if (aShifts.Select("COLUMNNAME = 'SPECRE' AND IDSHIFTTYPE = " + aShiftType.ToString()).Length > 0)
                                     s.Append(aShifts.Select("COLUMNNAME = 'SPECRE' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString());
                                 else
@@ -242,7 +242,7 @@ namespace EldeRio
                             if (aShifts.Select("COLUMNNAME = 'SPECRE' AND IDSHIFTTYPE = " + aShiftType.ToString()).Length > 0)
                             {
                                 s.Append(DataCore.GetListItemName(aDb, "C_TC_PURPOSE", Convert.ToInt64(aLimit["IDCREDITPURPOSE"]), aCodeLanguage) + "\n");
-                                s.Append(DataCore.GetString("Limit_SpecRE", aCodeLanguage) + ":");
+                                s.Append(DataCore.GetString("Limit_SpecRe", aCodeLanguage) + ":");
                                 s.Append(aShifts.Select("COLUMNNAME = 'SPECRE' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString());
                             }
                             break;

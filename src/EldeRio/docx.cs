@@ -153,7 +153,7 @@ namespace EldeRio
                     {
                         aDocx.SubstituteText("DrawingAs", GetFrameDrawingAsNew(aDb, dtTacProducts, DataCore.GetLimitAttrGroupsNew(aDb, limitId, "'C_TC_3018'", aCodeLanguage), aCodeLanguage));
                         aDocx.SubstituteText("Amount", GetFrameAmount(aDb, dtTacProducts, isTaCBooking ? LimitNewForExportTaCBookingFace(aDb, dr) : LimitNewForExportTaC(aDb, dr)));
-                        aDocx.SubstituteText("Variable", dr["Variable"].ToString() +(dr["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb,"C_TC_VARIABLE","C_TC_VAR2")) ? "\n"+ dr["VariableDescr"].ToString() : ""));
+                        aDocx.SubstituteText("Variable", dr["Variable"].ToString() +(dr["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb,"C_TC_VARIABLE","C_TC_VAR2").ToString()) ? "\n"+ dr["VariableDescr"].ToString() : ""));
                     }
                     else
                     {
@@ -169,7 +169,7 @@ namespace EldeRio
                     aDocx.SubstituteText("Pricing", GetLimitAttributesNew(aDb, dtTacProducts, DataCore.GetLimitAttrGroupsNew(aDb, limitId, "'C_TC_5'", "'C_TC_6004','C_TC_5001','C_TC_5002','C_TC_5003','C_TC_5004','C_TC_5005','C_TC_5006','C_TC_5007','C_TC_5008','C_TC_5009','C_TC_5010','C_TC_5011','C_TC_5012','C_TC_5013','C_TC_5014','C_TC_5015','C_TC_5016','C_TC_5017','C_TC_5018','C_TC_5019'", aCodeLanguage), dtPartners, dicPartneNums, aCodeLanguage, limitId));
                     aDocx.SubstituteText("BGPricing", GetLimitAttributesNew(aDb, dtTacProducts, DataCore.GetLimitAttrGroupsNew(aDb, limitId, "'C_TC_5007','C_TC_5008','C_TC_5003','C_TC_5005','C_TC_5006','C_TC_5009','C_TC_5010'", aCodeLanguage), dtPartners, dicPartneNums, aCodeLanguage, limitId));
                     aDocx.SubstituteText("FlatFee", DataCore.GetFeeStringForExport("FlatFee", dr, false));
-                    aDocx.SubstituteText("CommittmentFee", dr["PRODUCT"].ToString() == "Frame" ? GetLimitAttributesNew(aDb, dtTacProducts, DataCore.GetLimitAttrGroupsNew(aDb, limitId, "'C_TC_5001','C_TC_5002'", aCodeLanguage), dtPartners, dicPartneNums, aCodeLanguage, limitId) : DataCore.GetFeeStringForExport("CommitmentFee", dr, false)); // For normal products are CC in own fields
+                    aDocx.SubstituteText("CommittmentFee", dr["PRODUCT"].ToString() == "Frame" ? GetLimitAttributesNew(aDb, dtTacProducts, DataCore.GetLimitAttrGroupsNew(aDb, limitId, "'C_TC_5001','C_TC_5002'", aCodeLanguage), dtPartners, dicPartneNums, aCodeLanguage, limitId) : DataCore.GetFeeStringForExport("CommittmentFee", dr, false)); // For normal products are CC in own fields
                     aDocx.SubstituteText("AdministrationFee", DataCore.GetFeeStringForExport("AdministrationFee", dr, false));
                     aDocx.SubstituteText("OtherFees", GetLimitAttributesNew(aDb, dtTacProducts, DataCore.GetLimitAttrGroupsNew(aDb, limitId, "'C_TC_5'", "'C_TC_5007','C_TC_5008','C_TC_5003','C_TC_5005','C_TC_5006','C_TC_5009','C_TC_5010','C_TC_6001','C_TC_6002','C_TC_6003','C_TC_6004','C_TC_6005','C_TC_6006','C_TC_6007'", aCodeLanguage), dtPartners, dicPartneNums, aCodeLanguage, limitId));
                     aDocx.SubstituteText("Collateral", GetLimitCollateralsNew(aDb, dtTacProducts, DataCore.GetLimitCollateralsTbl(aDb, limitId), aCodeLanguage, limitId));

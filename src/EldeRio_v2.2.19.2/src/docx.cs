@@ -248,7 +248,7 @@ namespace EldeRio
                         // 29.12.2017 - 1.38 - Variable sazby (rámce)
                         aDocx.SubstituteText("Variable",
                                              limitrow["Variable"].ToString() +
-                                             (limitrow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2")) ? "\n" + limitrow["VariableDescr"].ToString() : "")
+                                             (limitrow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + limitrow["VariableDescr"].ToString() : "")
                                              );
 
                     } else {
@@ -369,7 +369,7 @@ namespace EldeRio
                                            );
                     } else {
                         aDocx.SubstituteText("CommittmentFee",
-                                             DataCore.GetFeeStringForExport("CommitmentFee", limitrow, local));
+                                             DataCore.GetFeeStringForExport("CommittmentFee", limitrow, local));
                     }
 
                     //AdministrationFee

@@ -50,14 +50,14 @@ namespace EldeRio
                         lReturn.Append(DataCore.GetString("Limit_SpecWorks", aCodeLanguage) + ":");
                         lReturn.Append(aLimit["SPECWORKS"].ToString() + "\n");
                         if (aBold) lReturn.Append("[TACb]");
-                        lReturn.Append(DataCore.GetString("Limit_SpecRE", aCodeLanguage) + ":");
+                        lReturn.Append(DataCore.GetString("Limit_SpecRe", aCodeLanguage) + ":");
                         lReturn.Append(aLimit["SPECRE"].ToString());
                         lReturn.Append(DataCore.GetString("Limit_FinInclVat", aCodeLanguage) + ":");
                         lReturn.Append(DataCore.GetYesNoValue(aLimit["FININCLVAT"].ToString(), aCodeLanguage));
                         break;
                     case "C_TC_PURPOSE_06":
                         if (aBold) lReturn.Append("[TACb]");
-                        lReturn.Append(DataCore.GetString("Limit_SpecRE", aCodeLanguage) + ":");
+                        lReturn.Append(DataCore.GetString("Limit_SpecRe", aCodeLanguage) + ":");
                         lReturn.Append(aLimit["SPECRE"].ToString());
                         lReturn.Append(DataCore.GetString("Limit_FinInclVat", aCodeLanguage) + ":");
                         lReturn.Append(DataCore.GetYesNoValue(aLimit["FININCLVAT"].ToString(), aCodeLanguage));

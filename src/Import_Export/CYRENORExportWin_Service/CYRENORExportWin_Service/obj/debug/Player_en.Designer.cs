@@ -27,7 +27,7 @@ namespace EldeRio.Res {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("EldeRio.Res.APp_en", typeof(APp_en).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("EldeRio.Res.App_en", typeof(APp_en).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
