@@ -30,7 +30,7 @@ namespace EldeRio.Tests
 			Assert.DoesNotContain("#R_", lBody.InnerText);
 			Assert.DoesNotContain("#RRW", lBody.InnerText);
 			Assert.False(File.Exists(lTmp + "Profitability.xlsx"));
-			using (ExcelFile lXls = new ExcelFile(System.AppDomain.CurrentDomain.BaseDirectory + "../../../filestore/1/Profitability.xlsx"))
+			using (ExcelFile lXls = new ExcelFile(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "../../../filestore/1/Profitability.xlsx")))
 			{
 				Assert.Contains(lXls.GetCellValue(3, 1, 1), lBody.InnerText);
 				Assert.Equal(new[] { "Net Interest Contribution Asset Side", lXls.GetCellValue(3, 2, 6), lXls.GetCellValue(3, 3, 6), lXls.GetCellValue(3, 4, 6) }, lRows[1]);
