@@ -195,6 +195,7 @@ namespace EldeRio
                         DataCore.GetLimitAttrGroupsShifts2(aDb, lIdDocumentItem, "'C_TC_3018'", 1, aCodeLanguage, out dtLimitAttrGroupsTimes, out dtLimitAttrGroupsLawAndLang, out dtLimitAttrGroupsFees);
                         aDocx.SubstituteText("DrawingAs", GetShiftFrameDrawingAs(aDb, dtProducts, dtSubLimitShiftsFrame, DataCore.GetLimitAttrGroups(aDb, lIdDocumentItem, "'C_TC_3018'", aCodeLanguage), dtLimitAttrGroupsTimes, dtLimitAttrGroupsFees, aCodeLanguage));
                         aDocx.SubstituteText("Amount", GetShiftFrameAmount(aDb, dtProducts, dtSubLimitShiftsFrame, drLimit["BOOKING_NEW"] != DBNull.Value ? Convert.ToDouble(drLimit["BOOKING_NEW"]) : 0.0, drLimit["LIMITCURRENCY"].ToString(), drLimit, dtShifts));
+                        aDocx.SubstituteText("Variable", drLimit["VARIABLE"].ToString() + (drLimit["IDVARIABLE"].ToString() == DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString() ? "\n" + drLimit["VARIABLEDESCR"].ToString() : ""));
                     }
                     else
                     {

@@ -163,7 +163,7 @@ namespace EldeRio.Tests
 
 		// text stranky: retezce operatoru Tj po radcich, i z vnorenych formularu (slouceni);
 		// kody pisma Identity-H se prekladaji podle map ToUnicode v souboru
-		private static string Text(byte[] aPdf, int aPage)
+		internal static string Text(byte[] aPdf, int aPage)
 		{
 			PdfReader lReader = new PdfReader(aPdf);
 			Dictionary<int, char> lMap = new Dictionary<int, char>();

@@ -59,19 +59,19 @@ INSERT INTO RM_PARTNER VALUES
 -- Slozka, analyza (slozka 2), schvalovaci procesy: 1 schvaleny, 2 neschvaleny
 INSERT INTO RM_FOLDER VALUES (1, 'UF-2024-0001'), (2, 'AN-2024-0010');
 INSERT INTO RM_FOLDERSTATE VALUES (1, 2, 3, 2, '2024-02-01', '9999-12-31');
-INSERT INTO RM_APPROVALPROCEDURE VALUES (1, 1, '2024-01-15', '2024-03-01', 2, 'Schválení', '2024-03-01'), (2, 1, '2024-04-01', NULL, NULL, 'Posouzení', NULL);
-INSERT INTO RM_DOCUMENTTYPE VALUES (1, 'C_OLI/001'), (2, 'C_EXEC/001'), (3, 'C_PROF/001'), (4, 'C_CRCH/001'), (5, 'C_CRSS/001'), (6, 'C_HTR/001'), (7, 'C_ANAL/001');
+INSERT INTO RM_APPROVALPROCEDURE VALUES (1, 1, '2024-01-15', '2024-03-01', 2, 'Schválení', '2024-03-01', 'Y'), (2, 1, '2024-04-01', NULL, NULL, 'Posouzení', NULL, 'N');
+INSERT INTO RM_DOCUMENTTYPE VALUES (1, 'C_OLI/001'), (2, 'C_EXEC/001'), (3, 'C_PROF/001'), (4, 'C_CRCH/001'), (5, 'C_CRSS/001'), (6, 'C_HTR/001'), (7, 'C_ANAL/001'), (8, 'C_FORB/001');
 INSERT INTO RM_DOCUMENTSTATETYPE VALUES (1, 'ACTIVE'), (2, 'CANCELED');
-INSERT INTO RM_DOCUMENT VALUES (1, 1, 1, 'Přečerpání sublimitů schváleno do 30.6.2024.'), (2, 2, 1, NULL), (3, 3, 1, NULL), (4, 4, 1, NULL), (5, 5, 1, NULL), (6, 6, 1, NULL), (7, 7, 1, NULL), (8, 1, 2, NULL);
-INSERT INTO RM_DOCINFOLDER VALUES (1, 1, 1), (2, 1, 2), (3, 1, 3), (4, 1, 4), (5, 1, 5), (6, 1, 6), (7, 1, 7), (8, 1, 8);
-INSERT INTO ID_APPROVEDDOCUMENT VALUES (1, 1, 1, 1, 1), (2, 1, 1, 2, 2), (3, 1, 1, 3, 3), (4, 1, 1, 4, 4), (5, 1, 1, 5, 5), (6, 1, 1, 6, 6), (7, 1, 1, 7, 7);
+INSERT INTO RM_DOCUMENT VALUES (1, 1, 1, 'Přečerpání sublimitů schváleno do 30.6.2024.'), (2, 2, 1, NULL), (3, 3, 1, NULL), (4, 4, 1, NULL), (5, 5, 1, NULL), (6, 6, 1, NULL), (7, 7, 1, NULL), (8, 1, 2, NULL), (9, 8, 1, NULL);
+INSERT INTO RM_DOCINFOLDER VALUES (1, 1, 1), (2, 1, 2), (3, 1, 3), (4, 1, 4), (5, 1, 5), (6, 1, 6), (7, 1, 7), (8, 1, 8), (9, 1, 9), (10, 2, 7);
+INSERT INTO ID_APPROVEDDOCUMENT VALUES (1, 1, 1, 1, 1), (2, 1, 1, 2, 2), (3, 1, 1, 3, 3), (4, 1, 1, 4, 4), (5, 1, 1, 5, 5), (6, 1, 1, 6, 6), (7, 1, 1, 7, 7), (8, 1, 1, 8, 9), (9, 2, 1, 7, 7);
 
 -- Polozky: 1 limit FX/Derivatives, 2 ramcovy limit se sublimity, 3 limit produktu mimo TORTELIX (kategorie 6), 4 zruseny limit, 5 track record
 INSERT INTO RM_DOCUMENTITEMTYPE VALUES (1, 'C_LIM'), (2, 'C_NWULIM'), (3, 'C_HTR');
 INSERT INTO RM_DOCUMENTITEMSTATETYPE VALUES (1, 'ACTIVE'), (4, 'CANCELED');
 INSERT INTO RM_DOCUMENTITEM VALUES (1, 1, 1, 1, 1, 'L1'), (2, 1, 1, 1, 2, 'L2'), (3, 1, 1, 1, 3, 'L3'), (4, 1, 1, 4, 4, 'L4'), (5, 6, 3, 1, 1, 'TR1'), (6, 6, 3, 4, 2, 'TR2');
 INSERT INTO RM_DOCITEMPARTNER VALUES (1, 5, 1, '2000-01-01', '9999-12-31'), (2, 5, 2, '2000-01-01', '9999-12-31');
-INSERT INTO RM_DOCUMENTITEMEX VALUES (1, 1);
+INSERT INTO RM_DOCUMENTITEMEX VALUES (1, 1), (5, 1);
 
 INSERT INTO ID_CORPLIMITPROPERTY (IDDOCUMENTITEM, LIMITNAME, IDPRODUCT, IDLIMITCURRENCY, IDLIMITTREE, IDLENDINGPOLICY, IDCOMMITED, IDLAW, IDLANGUAGE, IDBANKSYSTEM, IDVARIABLE, VARIABLEDESCR,
   PROCESSINGFEE, IDPROCFEECURRENCY, PROCFEEDESCR, COMMITEMENTFEE, ADMINISTRATIONFEE, IDADMINFEECURRENCY, ADMINFEEDESCR, IDCREDITPURPOSE, PURPOSE) VALUES
@@ -86,7 +86,7 @@ INSERT INTO ID_LPDEVIATION VALUES (1, 2, 201, 'LTV 85 %', 'Silný cash flow', '2
 
 INSERT INTO ID_PROPERTY VALUES (1, 'LIMITSECTION'), (2, 'BOOKING_NEW'), (3, 'BOOKING_NEWEUR'), (4, 'BOOKING_OUTSTANDEUR'), (5, 'BOOKING_EXISTINGEUR'), (6, 'BOOKING_CHANGEEUR'),
   (7, 'FACE_NEW'), (8, 'FACE_NEWEUR'), (9, 'FACE_OUTSTANDEUR'), (10, 'FACE_EXISTINGEUR'), (11, 'FACE_CHANGEEUR'), (12, 'ANALYSISPROCESS'),
-  (20, 'ES_LIMAPP'), (21, 'ES_LIMREV'), (22, 'ES_IDDEPT'), (23, 'ES_SYNOPS'), (24, 'ES_MANSTR'), (25, 'ES_COLRAT'), (26, 'ES_PORTFI');
+  (20, 'ES_LIMAPP'), (21, 'ES_LIMREV'), (22, 'ES_IDDEPT'), (23, 'ES_SYNOPS'), (24, 'ES_MANSTR'), (25, 'ES_COLRAT'), (26, 'ES_PORTFI'), (27, 'FB_REASON'), (28, 'FB_MEASURE');
 INSERT INTO ID_VALUE (IDVALUE, IDPROPERTY, IDFOLDER, IDDOCUMENT, IDDOCUMENTITEM, NUMERICVALUE, STRINGVALUE, BOOLEANVALUE, TEXTVALUE, VALIDFROM, VALIDTO) VALUES
   (1, 1, NULL, 1, 1, NULL, 'TORTELIX', NULL, NULL, '2000-01-01', '9999-12-31'),
   (2, 1, NULL, 1, 1, NULL, 'RLCZ', NULL, NULL, '2000-01-01', '2020-12-31'),
@@ -109,7 +109,10 @@ INSERT INTO ID_VALUE (IDVALUE, IDPROPERTY, IDFOLDER, IDDOCUMENT, IDDOCUMENTITEM,
   (23, 23, NULL, 2, NULL, NULL, NULL, NULL, 'Klient žádá o navýšení rámce.', '2000-01-01', '9999-12-31'),
   (24, 24, NULL, 2, NULL, NULL, NULL, NULL, 'Rozšíření výroby v Brně.', '2000-01-01', '9999-12-31'),
   (25, 25, NULL, 2, NULL, NULL, NULL, NULL, 'Zajištění nemovitostí je dostatečné.', '2000-01-01', '9999-12-31'),
-  (26, 26, NULL, 2, NULL, NULL, NULL, NULL, 'Portfolio bez prodlení.', '2000-01-01', '9999-12-31');
+  (26, 26, NULL, 2, NULL, NULL, NULL, NULL, 'Portfolio bez prodlení.', '2000-01-01', '9999-12-31'),
+  -- forbearance slozky (dokument 9, C_FORB/001)
+  (27, 27, NULL, 9, NULL, NULL, NULL, NULL, 'Dočasný výpadek tržeb po ztrátě odběratele.', '2000-01-01', '9999-12-31'),
+  (28, 28, NULL, 9, NULL, NULL, NULL, NULL, 'Odklad splátek jistiny o 6 měsíců.', '2000-01-01', '9999-12-31');
 
 -- Sublimity ramce (3 = zneplatneny) a partneri (typ 1 = cerpajici DRAW, 2 = necerpajici spoludluznik SIGN)
 INSERT INTO ID_CORPSUBLIMIT VALUES
@@ -135,8 +138,8 @@ INSERT INTO ID_CORPLIMITATTRGROUP VALUES (1, 1, 1, '2024-01-10', '2000-01-01', '
 INSERT INTO ID_ATTRGROUPPARTNERREL VALUES (1, 1, 1, NULL, 1, '2000-01-01', '9999-12-31'), (2, 2, 1, 1, 2, '2000-01-01', '9999-12-31'), (3, 3, 1, NULL, 2, '2000-01-01', '9999-12-31');
 INSERT INTO ID_LIMATTRIBUTETYPE VALUES
   (1, 1, 'C_TC_A_AVAIL', 'Doba čerpání', 'Availability period', 'STRING', NULL, 100, NULL, 1, 'N', '2000-01-01', '9999-12-31'),
-  (2, 1, 'C_TC_A_REPAY', 'Splácení', 'Repayment', 'IDLIST', 'C_TC_REPAY', NULL, NULL, 2, 'N', '2000-01-01', '9999-12-31'),
-  (3, 2, 'C_TC_A_FOREIGN', 'Cizí právo', 'Foreign law', 'IDLIST', 'C_TC_YESNO', NULL, NULL, 1, 'N', '2000-01-01', '9999-12-31'),
+  (2, 1, 'C_TC_A_REPAY', 'Splácení', 'Repayment', 'LIST', 'C_TC_REPAY', NULL, NULL, 2, 'N', '2000-01-01', '9999-12-31'),
+  (3, 2, 'C_TC_A_FOREIGN', 'Cizí právo', 'Foreign law', 'LIST', 'C_TC_YESNO', NULL, NULL, 1, 'N', '2000-01-01', '9999-12-31'),
   (4, 2, 'C_TC_A_LAWTEXT', 'Rozhodné právo', 'Governing law', 'STRING', NULL, 200, NULL, 2, 'N', '2000-01-01', '9999-12-31'),
   (5, 1, 'C_TC_A_OLD', 'Zastaralý atribut', 'Obsolete attribute', 'STRING', NULL, 100, NULL, 3, 'Y', '2000-01-01', '9999-12-31'),
   (6, 3, 'C_TC_A_OTHER', 'Podmínka', 'Condition', 'STRING', NULL, 400, NULL, 1, 'N', '2000-01-01', '9999-12-31');
