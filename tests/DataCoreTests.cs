@@ -31,8 +31,9 @@ namespace EldeRio.Tests
 			Assert.Equal(1, DataCore.GetFolderDocumentId(mDb, 1, false, "C_OLI/001"));
 
 			DataTable lDocs = DataCore.GetDocumentUSDocs(mDb, 3, 1, "ENG");
-			Assert.Equal(new[] { "Pricing.xlsx", "Paper.pdf" }, Col(lDocs, "FILENAME"));
-			Assert.Equal(new[] { "Ne", "Ano" }, Col(lDocs, "OTHERCHANNEL"));
+			Assert.Equal(new[] { "Pricing.xlsx" }, Col(lDocs, "FILENAME"));
+			Assert.Equal(new[] { "Ne" }, Col(lDocs, "OTHERCHANNEL"));
+			Assert.Equal(new[] { "Ano" }, Col(DataCore.GetDocumentUSDocs(mDb, 3, 2, "ENG"), "OTHERCHANNEL"));
 			Assert.Equal("Main document", lDocs.Rows[0]["USDOCTYPE"]);
 			DataTable lAnalysisDocs = DataCore.GetDocumentUSDocs(mDb, 7, 1, "CZ");
 			Assert.Equal("Y", lAnalysisDocs.Rows[0]["MAIN"]);

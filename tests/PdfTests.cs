@@ -161,6 +161,17 @@ namespace EldeRio.Tests
 			aWb.Workbook.Sheets.Append(new S.Sheet { Id = aWb.GetIdOfPart(lWs), SheetId = aId, Name = "List" + aId });
 		}
 
+		private static void AppendForms(PdfDictionary aResources, StringBuilder aContent)
+		{
+			PdfDictionary lXObjects = aResources == null ? null : aResources.GetAsDict(PdfName.Xobject);
+			if (lXObjects != null)
+				foreach (PdfName lKey in lXObjects.Keys) {
+					PrStream lForm = (PrStream)PdfReader.GetPdfObject(lXObjects.Get(lKey));
+					aContent.Append(Encoding.GetEncoding(28591).GetString(PdfReader.GetStreamBytes(lForm)));
+					AppendForms(lForm.GetAsDict(PdfName.Resources), aContent);
+				}
+		}
+
 		// text stranky: retezce operatoru Tj po radcich, i z vnorenych formularu (slouceni);
 		// kody pisma Identity-H se prekladaji podle map ToUnicode v souboru
 		internal static string Text(byte[] aPdf, int aPage)
@@ -175,15 +186,14 @@ namespace EldeRio.Tests
 					lMap[Convert.ToInt32(m.Groups[1].Value, 16)] = (char)Convert.ToInt32(m.Groups[3].Value, 16);
 			}
 			StringBuilder lContent = new StringBuilder(Encoding.GetEncoding(28591).GetString(lReader.GetPageContent(aPage)));
-			PdfDictionary lXObjects = lReader.GetPageN(aPage).GetAsDict(PdfName.Resources).GetAsDict(PdfName.Xobject);
-			if (lXObjects != null)
-				foreach (PdfName lKey in lXObjects.Keys)
-					lContent.Append(Encoding.GetEncoding(28591).GetString(PdfReader.GetStreamBytes((PrStream)PdfReader.GetPdfObject(lXObjects.Get(lKey)))));
+			AppendForms(lReader.GetPageN(aPage).GetAsDict(PdfName.Resources), lContent);
 			StringBuilder lText = new StringBuilder();
 			foreach (Match m in Regex.Matches(lContent.ToString(), @"\(((?:\\.|[^\\)])*)\)\s*Tj")) {
 				string lRaw = Regex.Replace(m.Groups[1].Value, @"\\(.)", x => "nrtbf".Contains(x.Groups[1].Value) ? "\n\r\t\b\f"["nrtbf".IndexOf(x.Groups[1].Value)].ToString() : x.Groups[1].Value);
+				// dvoubajtove kody pisma s ToUnicode mapou, jinak (napr. Helvetica) primo znaky
+				bool lMapped = lRaw.Length % 2 == 0 && Enumerable.Range(0, lRaw.Length / 2).All(i => lMap.ContainsKey(lRaw[2 * i] * 256 + lRaw[2 * i + 1]));
 				for (int i = 0; i < lRaw.Length; i++)
-					lText.Append(lMap.Count == 0 ? lRaw[i] : lMap[lRaw[i] * 256 + lRaw[++i]]);
+					lText.Append(lMapped ? lMap[lRaw[i] * 256 + lRaw[++i]] : lRaw[i]);
 				lText.Append('\n');
 			}
 			return lText.ToString();

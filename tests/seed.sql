@@ -219,8 +219,8 @@ INSERT INTO RM_ATTACHMENT VALUES
   (3, 4, 1, NULL, 281, 3, 'CRCH', 'Credit check', NULL, 'CreditCheck.docx', 'srv3', NULL, 'application/vnd.openxmlformats-officedocument.wordprocessingml.document', 1, 1, '2024-02-01', NULL, 1, '2000-01-01', '9999-12-31'),
   (4, 5, 1, NULL, 281, 4, 'RATING', 'Rating', NULL, 'Rating.pdf', 'srv4', NULL, 'application/pdf', 1, 1, '2024-02-01', NULL, 1, '2000-01-01', '9999-12-31'),
   (5, 7, 1, 1, 281, 5, 'ANALYSIS', 'Corporate analysis', NULL, 'Analysis.docx', 'srv5', NULL, 'application/vnd.openxmlformats-officedocument.wordprocessingml.document', 1, 2, '2024-02-01', NULL, 1, '2000-01-01', '9999-12-31'),
-  (6, 3, 1, NULL, 281, NULL, 'OTHER', 'Jiným kanálem', NULL, 'Paper.pdf', NULL, NULL, 'application/pdf', 0, 1, '2024-02-01', NULL, 2, '2000-01-01', '9999-12-31'),
-  (7, 4, 1, NULL, 281, 99, 'LOST', 'Chybějící soubor', NULL, 'Lost.pdf', 'srv7', NULL, 'application/pdf', 1, 1, '2024-02-01', NULL, 2, '2000-01-01', '9999-12-31');
+  (6, 3, 2, NULL, 281, NULL, 'OTHER', 'Jiným kanálem', NULL, 'Paper.pdf', NULL, NULL, 'application/pdf', 0, 1, '2024-02-01', NULL, 2, '2000-01-01', '9999-12-31'),
+  (7, 4, 2, NULL, 281, 99, 'LOST', 'Chybějící soubor', NULL, 'Lost.pdf', 'srv7', NULL, 'application/pdf', 1, 1, '2024-02-01', NULL, 2, '2000-01-01', '9999-12-31');
 
 -- Dotaznik polozky 1
 INSERT INTO RM_TEMPLATEQUESTIONTYPE VALUES (1, 'C_TC_Q');
