@@ -74,6 +74,32 @@ namespace EldeRio.Tests
 		}
 
 		[Fact]
+		public void OverSublimitRegisterOfSeededFolderInEur()
+		{
+			cz.belletix.db.DBLib lDb = Db.Open();
+			string lTmp = Path.Combine(Path.GetTempPath(), "reg_" + Guid.NewGuid().ToString("N")) + "/";
+			Directory.CreateDirectory(lTmp);
+			DateTime lDate = new DateTime(2024, 3, 1);
+			byte[] lPdf = new ExportCore().PrintOverSublimitToPdf(lDb, lTmp, 1, 1, true, "ENG", lDate, null);
+
+			PdfReader lReader = new PdfReader(lPdf);
+			Assert.True(lReader.GetPageSizeWithRotation(1).Width > lReader.GetPageSizeWithRotation(1).Height);
+			string lText = Regex.Replace(Text(lPdf, 1), @"\s", "");
+			decimal lEur = RB.Isor.Common.Lists.CurrencyRate.GetCurrencyRate(lDb, "EUR", lDate);
+			foreach (System.Data.DataRow lLimit in DataCore.GetOverLimits(lDb, 1, "ENG", lDate).Rows)
+				Assert.Contains(Regex.Replace(lLimit["LIMITNAMEEUR"].ToString(), @"<br>|\s", ""), lText);
+			foreach (System.Data.DataRow lDraw in DataCore.GetOverDrawings(lDb, 1).Rows)
+			{
+				Assert.Contains(Regex.Replace(lDraw["PARTNER"].ToString(), @"\s", ""), lText);
+				if (lDraw["LIMIT"] != DBNull.Value)
+					Assert.Contains(Format2.NumberToString(lDb, Convert.ToDecimal(lDraw["LIMIT"]) / lEur, 2).Replace(" ", ""), lText);
+			}
+			Assert.Contains(Regex.Replace(DataCore.GetOverLimitNote(lDb, 1), @"\s", ""), lText);
+			Assert.Contains("UF-2024-0001,15.1.2024-1.3.2024", lText);
+			Assert.False(File.Exists(lTmp + "Tmp.pdf"));
+		}
+
+		[Fact]
 		public void OverSublimitMarkupPrintsLandscapeTablesWithFooterOnEachPage()
 		{
 			byte[] lPdf = Register(60);
