@@ -23,13 +23,17 @@ namespace RB.Isor.Common.ExcelUtility
 			Worksheet lWs = ((WorksheetPart)lWb.GetPartById(lSheet.Id)).Worksheet;
 			string lRef = ColumnName(aColumn) + aRow;
 			Cell lCell = lWs.Descendants<Cell>().FirstOrDefault(c => c.CellReference == lRef);
-			if (lCell == null)
-				return string.Empty;
-			if (lCell.DataType != null && lCell.DataType.Value == CellValues.InlineString)
-				return lCell.InlineString.InnerText;
-			string lValue = lCell.CellValue == null ? string.Empty : lCell.CellValue.Text;
-			if (lCell.DataType != null && lCell.DataType.Value == CellValues.SharedString)
-				return lWb.SharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().ElementAt(int.Parse(lValue)).InnerText;
+			return lCell == null ? string.Empty : CellText(lWb, lCell);
+		}
+
+		// text bunky: sdileny retezec, inline retezec nebo hodnota
+		internal static string CellText(WorkbookPart aWb, Cell aCell)
+		{
+			if (aCell.DataType != null && aCell.DataType.Value == CellValues.InlineString)
+				return aCell.InlineString.InnerText;
+			string lValue = aCell.CellValue == null ? string.Empty : aCell.CellValue.Text;
+			if (aCell.DataType != null && aCell.DataType.Value == CellValues.SharedString)
+				return aWb.SharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().ElementAt(int.Parse(lValue)).InnerText;
 			return lValue;
 		}
 

@@ -39,7 +39,7 @@ namespace RB.Isor.Common.Pdf
 				Sheet lSheet = lWb.Workbook.Sheets.Elements<Sheet>().ElementAt(aSheetIndex - 1);
 				WorksheetPart lWs = (WorksheetPart)lWb.GetPartById(lSheet.Id);
 				foreach (Row lRow in lWs.Worksheet.Descendants<Row>())
-					lLines.Add(string.Join("   ", lRow.Elements<Cell>().Select(c => CellText(lWb, c))));
+					lLines.Add(string.Join("   ", lRow.Elements<Cell>().Select(c => ExcelUtility.ExcelFile.CellText(lWb, c))));
 			}
 			return WriteLines(lLines);
 		}
@@ -58,15 +58,6 @@ namespace RB.Isor.Common.Pdf
 				default:
 					throw new NotSupportedException("Soubor typu '" + aExtension + "' nelze převést do PDF.");
 			}
-		}
-
-		private static string CellText(WorkbookPart aWb, Cell aCell)
-		{
-			if (aCell.DataType != null && aCell.DataType.Value == CellValues.SharedString)
-				return aWb.SharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().ElementAt(int.Parse(aCell.CellValue.Text)).InnerText;
-			if (aCell.DataType != null && aCell.DataType.Value == CellValues.InlineString)
-				return aCell.InlineString.InnerText;
-			return aCell.CellValue == null ? "" : aCell.CellValue.Text;
 		}
 
 		private static byte[] WriteLines(IEnumerable<string> aLines)

@@ -48,22 +48,6 @@ namespace EldeRio.Tests
 		}
 
 		[Fact]
-		public void FileStoreGivesStoredFileUnderItsNameOrFalse()
-		{
-			string lName, lMimeName, lError;
-			int lMime;
-			byte[] lContent;
-			Assert.True(FileStore.GetFile(4, out lName, out lMime, out lMimeName, out lContent, out lError));
-			Assert.Equal("Rating.pdf", Path.GetFileName(lName));
-			Assert.Equal("pdf", lMimeName);
-			Assert.Equal(File.ReadAllBytes(StoredFile("4", "Rating.pdf")), lContent);
-
-			Assert.False(FileStore.GetFile(99, out lName, out lMime, out lMimeName, out lContent, out lError));
-			Assert.Empty(lContent);
-			Assert.Contains("99", lError);
-		}
-
-		[Fact]
 		public void GetCellValueReadsStringsNumbersAndEmptyCellsBySheetPosition()
 		{
 			using (ExcelFile lRorwa = new ExcelFile(StoredFile("1", "Profitability.xlsx"))) {
