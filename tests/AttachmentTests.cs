@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.IO;
 using RB.Isor.Common.ExcelUtility;
-using RB.Isor.Common.Services;
 using Xunit;
 
 namespace EldeRio.Tests
