@@ -24,7 +24,7 @@ namespace EldeRio
 
 			CreditLimitPurposeFormatter lDocx = new CreditLimitPurposeFormatter("Templ_Forbearance");
 			lDocx.CreateWord();
-			lDocx.Substitute(new string[] { "ZAP" }, new string[] { GetFolderProcedureLine(aDb, aIdFolder, aIdApprovalProcedure) });
+			lDocx.Substitute(new string[] { "ZAP" }, new string[] { GetFolderProcedureLine(aDb, aIdFolder, DataCore.GetApprovalProcedureInfo(aDb, aIdApprovalProcedure)) });
 			foreach (string lCode in new string[] { "FB_REASON", "FB_MEASURE" })
 			{
 				DataRow[] lRows = lValues.Select("CODE = '" + lCode + "'");
@@ -43,7 +43,7 @@ namespace EldeRio
 
 			CreditLimitPurposeFormatter lDocx = new CreditLimitPurposeFormatter("Templ_CoverSheet");
 			lDocx.CreateWord();
-			lDocx.AddKeyValueRow("ZAP", GetFolderProcedureLine(aDb, aIdFolder, aIdApprovalProcedure));
+			lDocx.AddKeyValueRow("ZAP", GetFolderProcedureLine(aDb, aIdFolder, lApproval));
 			lDocx.AddKeyValueRow("APPROVALDATE", Format2.DateToStringShortSafe(aDb, aApprovalDate));
 			lDocx.AddKeyValueRow("CLOSEDBY", lApproval.Rows[0]["CLOSEDBY"].ToString());
 			lDocx.AddKeyValueRow("LASTSTEP", lApproval.Rows[0]["LASTSTEPNAME"].ToString());
@@ -63,10 +63,9 @@ namespace EldeRio
 		}
 
 		// radek slozky jako ZAP souhrnu: kod slozky, zalozeni - uzavreni schvalovaciho procesu
-		private static string GetFolderProcedureLine(DBLib aDb, long aIdFolder, long aIdApprovalProcedure)
+		private static string GetFolderProcedureLine(DBLib aDb, long aIdFolder, DataTable aApproval)
 		{
-			DataTable lApproval = DataCore.GetApprovalProcedureInfo(aDb, aIdApprovalProcedure);
-			return DataCore.GetFolderCode(aDb, aIdFolder) + ", " + Format2.DateToStringShortSafe(aDb, lApproval.Rows[0]["CREATEDAT"]) + " - " + Format2.DateToStringShortSafe(aDb, lApproval.Rows[0]["DATECLOSED"]);
+			return DataCore.GetFolderCode(aDb, aIdFolder) + ", " + Format2.DateToStringShortSafe(aDb, aApproval.Rows[0]["CREATEDAT"]) + " - " + Format2.DateToStringShortSafe(aDb, aApproval.Rows[0]["DATECLOSED"]);
 		}
 	}
 }
