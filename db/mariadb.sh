@@ -7,6 +7,7 @@ cd "$(dirname "$0")/.."
 PORT=${DB_PORT:-3307}
 DATA=$PWD/run/mariadb
 SOCK=$PWD/run/mariadb.sock
+mkdir -p run
 sql() { mariadb --protocol=TCP -h 127.0.0.1 -P "$PORT" -u root "$@"; }
 if ! sql -e "SELECT 1" >/dev/null 2>&1; then
   if [ ! -d "$DATA/mysql" ]; then

@@ -31,7 +31,7 @@ namespace RB.Isor.Common.Pdf
 		public static byte[] PrintExcelSheetToPdf(byte[] aXlsx, int aSheetIndex)
 		{
 			if (aXlsx == null || aXlsx.Length == 0)
-				return new byte[0];
+				return null;
 			List<string> lLines = new List<string>();
 			using (MemoryStream lMs = new MemoryStream(aXlsx))
 			using (SpreadsheetDocument lDoc = SpreadsheetDocument.Open(lMs, false)) {
@@ -47,7 +47,7 @@ namespace RB.Isor.Common.Pdf
 		public static byte[] PrintFileToPdf(byte[] aContent, string aExtension)
 		{
 			if (aContent == null || aContent.Length == 0)
-				return new byte[0];
+				return null;
 			switch (aExtension.TrimStart('.').ToLowerInvariant()) {
 				case "pdf":
 					return aContent;

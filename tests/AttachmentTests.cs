@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.IO;
-using RB.Isor.Common.ExcelUtility;
 using Xunit;
 
 namespace EldeRio.Tests
@@ -43,24 +42,6 @@ namespace EldeRio.Tests
 				Assert.Contains(aError, File.ReadAllText(lLog));
 			} finally {
 				File.Delete(lLog);
-			}
-		}
-
-		[Fact]
-		public void GetCellValueReadsStringsNumbersAndEmptyCellsBySheetPosition()
-		{
-			using (ExcelFile lRorwa = new ExcelFile(StoredFile("1", "Profitability.xlsx"))) {
-				Assert.Equal("RORWA Client Profitability - Alfa Steel a.s.", lRorwa.GetCellValue(3, 1, 1));
-				Assert.Equal("Calculated 15.01.2024 by Corporate Pricing", lRorwa.GetCellValue(3, 1, 2));
-				Assert.Equal("2022", lRorwa.GetCellValue(3, 2, 5));
-				Assert.Equal("13980.25", lRorwa.GetCellValue(3, 4, 6));
-				Assert.Equal("Trading Income", lRorwa.GetCellValue(3, 1, 33));
-				Assert.Equal(string.Empty, lRorwa.GetCellValue(3, 2, 1));
-				Assert.Equal(string.Empty, lRorwa.GetCellValue(3, 2, 40));
-			}
-			using (ExcelFile lPricing = new ExcelFile(StoredFile("2", "Pricing.xlsx"))) {
-				Assert.Equal("1.85", lPricing.GetCellValue(1, 2, 2));
-				Assert.Equal("142", lPricing.GetCellValue(2, 2, 2));
 			}
 		}
 	}

@@ -66,6 +66,7 @@ namespace EldeRio.Tests
 			Assert.Contains("Flat fee\n0.5 CZK\nCommitment fee\n0.25\nAdministration fee\nNo\n", lText);
 			Assert.Contains("Kontokorent 1: - Real estate pledge\n Value: 15 000 000.00,  Currency: CZK,  Insured: Yes,  Insurer: Kooperativa", lText);
 			Assert.Contains(" Foreign law: No\n", lText);
+			Assert.Contains("Documentation\nLaw: Czech, Language: Czech\n", lText);
 			Assert.Contains("Deviation: LTV exceeded\nDescription: LTV 85 %\nReason: Silný cash flow", lText);
 			// kovenant DSCR ulozeny, vlastni kapital ne
 			Assert.Contains("Covenants\nAlfa Stroj a.s. DSCR >= 1.2  Yearly 30.6.2024 \n - covenant detail wasn't saved by user\n", lText);
@@ -107,6 +108,7 @@ namespace EldeRio.Tests
 
 			Assert.Contains("Dlužník\n#1 Alfa Stroj a.s. + #2 Dvořák Petr (nečerpající spoludlužník: Beta Invest s.r.o.)\nTyp limitu\nFX/Derivatives\nPůvodní podmínky\nAno\nSystém\nMidas\nProdukt\nDerivátové obchody\n", lText);
 			Assert.Contains("Účel\nProvozní financování\n", lText);
+			Assert.Contains("Rozhodné právo: České, Jazyk: čeština", lText);
 			Assert.Contains("Smluvní ujednání\nAlfa Stroj a.s. DSCR >= 1.2  Ročně 30.6.2024 \n - detail ukazatele nebyl uživatelem vyplněn\n", lText);
 			Assert.Contains(" Doba čerpání: 12 měsíců,  Splácení: Měsíčně\n", lText);
 			Assert.DoesNotContain("Borrower", lText);

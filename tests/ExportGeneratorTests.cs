@@ -13,10 +13,10 @@ namespace EldeRio.Tests
 		private readonly DBLib mDb = Db.Open();
 		private readonly string mLog = Path.GetTempFileName();
 
-		private DataRow Run(string aExportType)
+		private DataRow Run(string aExportType, int aIdProcedure = 1)
 		{
 			mDb.ExecuteNonQuery("DELETE FROM ID_EXPORTUAF", null);
-			mDb.ExecuteNonQuery("INSERT INTO ID_EXPORTUAF (IDFOLDER, IDAPPROVALPROCEDURE, EXPORTTYPE, EXPORTFORMAT, IDEXPORTSTATE, REQUESTDAT) VALUES (1, 1, '" + aExportType + "', 'PDF', 1, SYSDATE)", null);
+			mDb.ExecuteNonQuery("INSERT INTO ID_EXPORTUAF (IDFOLDER, IDAPPROVALPROCEDURE, EXPORTTYPE, EXPORTFORMAT, IDEXPORTSTATE, REQUESTDAT) VALUES (1, " + aIdProcedure + ", '" + aExportType + "', 'PDF', 1, SYSDATE)", null);
 			new ExportGenerator(mDb, mDb, true, true, new Logger(mLog)).Execute();
 			DataTable lDt = new DataTable();
 			mDb.FillDataTable(lDt, "SELECT * FROM ID_EXPORTUAF", null);
@@ -45,6 +45,16 @@ namespace EldeRio.Tests
 			string lLogText = File.ReadAllText(mLog);
 			Assert.Contains(" * Merge documents", lLogText);
 			Assert.Contains(" * Save generated export", lLogText);
+		}
+
+		[Fact]
+		public void AttachmentsWithoutFileAreLoggedAndLeftOut()
+		{
+			DataRow lRow = Run("CYRENOR", 2);
+			Assert.Equal("3", lRow["IDEXPORTSTATE"].ToString());
+			string lLogText = File.ReadAllText(mLog);
+			Assert.Contains("ERROR:  Pro IDATTACHMENT: 6 neexistuje IDFILESTORE", lLogText);
+			Assert.Contains("ERROR: V ulozisti neni soubor 99", lLogText);
 		}
 
 		[Fact]

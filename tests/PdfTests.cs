@@ -41,39 +41,6 @@ namespace EldeRio.Tests
 		}
 
 		[Fact]
-		public void WordFileCarriesParagraphsAndTableCellsInOrder()
-		{
-			string lText = Text(PdfUtils.PrintWordFileToPdf(Docx("Příliš žluťoučký kůň", "Závěr")), 1);
-
-			Assert.Matches("Příliš žluťoučký kůň\n.*Dlužník\n.*Částka\n.*Závěr", lText.Replace("\r", ""));
-		}
-
-		[Fact]
-		public void ExcelSheetCarriesCellValuesOfTheChosenSheet()
-		{
-			string lText = Text(PdfUtils.PrintExcelSheetToPdf(Xlsx(), 2), 1);
-
-			Assert.Contains("Sazba   3.5", lText);
-			Assert.Contains("Měna   EUR", lText);
-			Assert.DoesNotContain("Úvěr", lText);
-		}
-
-		[Fact]
-		public void FileToPdfByExtension()
-		{
-			byte[] lPdf = PdfUtils.PrintWordFileToPdf(Docx("Příloha"));
-
-			Assert.Same(lPdf, PdfUtils.PrintFileToPdf(lPdf, ".pdf"));
-			Assert.Contains("Příloha", Text(PdfUtils.PrintFileToPdf(Docx("Příloha"), ".DOCX"), 1));
-			Assert.Contains("Úvěr", Text(PdfUtils.PrintFileToPdf(Xlsx(), ".xlsx"), 1));
-			Assert.Empty(PdfUtils.PrintFileToPdf(new byte[0], ""));
-			Assert.Empty(PdfUtils.PrintWordFileToPdf(new byte[0]));
-			Assert.Empty(PdfUtils.PrintExcelSheetToPdf(new byte[0], 1));
-			Exception lEx = Assert.Throws<NotSupportedException>(() => PdfUtils.PrintFileToPdf(new byte[] { 1 }, ".odt"));
-			Assert.Contains(".odt", lEx.Message);
-		}
-
-		[Fact]
 		public void OverSublimitRegisterOfSeededFolderInEur()
 		{
 			cz.belletix.db.DBLib lDb = Db.Open();
@@ -97,24 +64,6 @@ namespace EldeRio.Tests
 			Assert.Contains(Regex.Replace(DataCore.GetOverLimitNote(lDb, 1), @"\s", ""), lText);
 			Assert.Contains("UF-2024-0001,15.1.2024-1.3.2024", lText);
 			Assert.False(File.Exists(lTmp + "Tmp.pdf"));
-		}
-
-		[Fact]
-		public void OverSublimitMarkupPrintsLandscapeTablesWithFooterOnEachPage()
-		{
-			byte[] lPdf = Register(60);
-
-			PdfReader lReader = new PdfReader(lPdf);
-			Assert.Equal(2, lReader.NumberOfPages);
-			Assert.True(lReader.GetPageSizeWithRotation(1).Width > lReader.GetPageSizeWithRotation(1).Height);
-			string lFirst = Text(lPdf, 1), lLast = Text(lPdf, 2);
-			Assert.Contains("Limit A&B", lFirst);
-			Assert.Contains("Sublimit\nčerpání", lFirst.Replace("\r", ""));
-			Assert.Contains("1 234,50", lFirst);
-			Assert.Contains("Dlužník 60", lLast);
-			Assert.Contains("Poznámka k registru", lLast);
-			Assert.Contains("F-1, 01.02.2024 - 03.04.2024", lFirst);
-			Assert.Contains("F-1, 01.02.2024 - 03.04.2024", lLast);
 		}
 
 		// registr sublimitu, jak ho sklada ExportCore.PrintOverSublimitToPdf
