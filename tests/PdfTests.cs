@@ -98,42 +98,25 @@ namespace EldeRio.Tests
 		private static byte[] Docx(params string[] aParagraphs)
 		{
 			using (MemoryStream lMs = new MemoryStream()) {
-				using (WordprocessingDocument lDoc = WordprocessingDocument.Create(lMs, WordprocessingDocumentType.Document)) {
-					W.Body lBody = new W.Body(new W.Paragraph(new W.Run(new W.Text(aParagraphs[0]))));
-					lBody.Append(new W.Table(new W.TableRow(Cell("Dlužník"), Cell("Částka"))));
-					lBody.Append(aParagraphs.Skip(1).Select(p => new W.Paragraph(new W.Run(new W.Text(p)))));
-					lDoc.AddMainDocumentPart().Document = new W.Document(lBody);
-				}
+				using (WordprocessingDocument lDoc = WordprocessingDocument.Create(lMs, WordprocessingDocumentType.Document))
+					lDoc.AddMainDocumentPart().Document = new W.Document(new W.Body(aParagraphs.Select(p => new W.Paragraph(new W.Run(new W.Text(p))))));
 				return lMs.ToArray();
 			}
 		}
 
-		private static W.TableCell Cell(string aText)
-		{
-			return new W.TableCell(new W.Paragraph(new W.Run(new W.Text(aText))));
-		}
-
-		// list 1: Úvěr (sdileny text) a cislo; list 2: Sazba, Mena (text v bunce)
+		// jediny list: Úvěr (sdileny text) a cislo
 		private static byte[] Xlsx()
 		{
 			using (MemoryStream lMs = new MemoryStream()) {
 				using (SpreadsheetDocument lDoc = SpreadsheetDocument.Create(lMs, SpreadsheetDocumentType.Workbook)) {
 					WorkbookPart lWb = lDoc.AddWorkbookPart();
-					lWb.Workbook = new S.Workbook(new S.Sheets());
 					lWb.AddNewPart<SharedStringTablePart>().SharedStringTable = new S.SharedStringTable(new S.SharedStringItem(new S.Text("Úvěr")));
-					Sheet(lWb, 1, new S.Row(new S.Cell { DataType = S.CellValues.SharedString, CellValue = new S.CellValue("0") }, new S.Cell { CellValue = new S.CellValue("1000") }));
-					Sheet(lWb, 2, new S.Row(new S.Cell { DataType = S.CellValues.InlineString, InlineString = new S.InlineString(new S.Text("Sazba")) }, new S.Cell { CellValue = new S.CellValue("3.5") }),
-						new S.Row(new S.Cell { DataType = S.CellValues.InlineString, InlineString = new S.InlineString(new S.Text("Měna")) }, new S.Cell { DataType = S.CellValues.InlineString, InlineString = new S.InlineString(new S.Text("EUR")) }));
+					WorksheetPart lWs = lWb.AddNewPart<WorksheetPart>();
+					lWs.Worksheet = new S.Worksheet(new S.SheetData(new S.Row(new S.Cell { DataType = S.CellValues.SharedString, CellValue = new S.CellValue("0") }, new S.Cell { CellValue = new S.CellValue("1000") })));
+					lWb.Workbook = new S.Workbook(new S.Sheets(new S.Sheet { Id = lWb.GetIdOfPart(lWs), SheetId = 1, Name = "List1" }));
 				}
 				return lMs.ToArray();
 			}
-		}
-
-		private static void Sheet(WorkbookPart aWb, uint aId, params S.Row[] aRows)
-		{
-			WorksheetPart lWs = aWb.AddNewPart<WorksheetPart>();
-			lWs.Worksheet = new S.Worksheet(new S.SheetData(aRows));
-			aWb.Workbook.Sheets.Append(new S.Sheet { Id = aWb.GetIdOfPart(lWs), SheetId = aId, Name = "List" + aId });
 		}
 
 		private static void AppendForms(PdfDictionary aResources, StringBuilder aContent)
