@@ -186,7 +186,7 @@ namespace EldeRio
                     else
                         aDocx.SubstituteText("System", "");
                     if (dtShifts.Select("COLUMNNAME = 'IDCOMMITED' AND IDSHIFTTYPE = 1").Length > 0)
-                        aDocx.SubstituteText("CommittedUncommitted", "[TACb]" + drLimit["COMMITED"].ToString() + "[N] (originally " + DataCore.GetListItemName(aDb, "C_TC_LIMITTREE", Convert.ToInt64(dtShifts.Select("COLUMNNAME = 'IDCOMMITED' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]), aCodeLanguage) + ")");
+                        aDocx.SubstituteText("CommittedUncommitted", "[TACb]" + drLimit["COMMITED"].ToString() + "[N] (originally " + DataCore.GetListItemName(aDb, "C_TC_COMMITED", Convert.ToInt64(dtShifts.Select("COLUMNNAME = 'IDCOMMITED' AND IDSHIFTTYPE = 1")[0]["ORIGINALNVALUE"]), aCodeLanguage) + ")");
                     else
                         aDocx.SubstituteText("CommittedUncommitted", drLimit["COMMITED"].ToString());
                     if (bIsFrame)

@@ -152,7 +152,7 @@ namespace EldeRio.Tests
 		[Fact]
 		public void Shifts()
 		{
-			Assert.Equal("Bank guarantee", DataCore.GetSubLimitShifts(mDb, 2, "ENG").Rows.Cast<DataRow>().Single()["PRODUCT"]);
+			Assert.Equal("Bank guarantee", DataCore.GetSubLimitShifts(mDb, 2, "ENG").Select("IDSHIFTRELTYPE = 11").Single()["PRODUCT"]);
 			DataRow lBig = DataCore.GetSublimitBigShift(mDb, 1).Rows[0];
 			Assert.Equal(9000000m, Convert.ToDecimal(lBig["NEW"]));
 			Assert.Equal(2m, Convert.ToDecimal(lBig["IDCURRENCY"]));
@@ -175,9 +175,9 @@ namespace EldeRio.Tests
 			Assert.True(DataCore.GetLimitCollateralsShifts2(mDb, 2, 1, out lColl, out lCollRel, out lCollAttr));
 			Assert.Equal("Ručení Beta Invest", lColl.Rows.Cast<DataRow>().Single()["COLLATERALNAME"]);
 			Assert.Empty(lCollRel.Rows);
-			Assert.Equal(14000000m, Convert.ToDecimal(lCollAttr.Rows.Cast<DataRow>().Single()["ORIGINALNVALUE"]));
+			Assert.Equal(14000000m, Convert.ToDecimal(lCollAttr.Select("COLUMNNAME = 'VALUE'").Single()["ORIGINALNVALUE"]));
 			Assert.True(DataCore.GetLimitCollateralsShifts2(mDb, 1, 1, out lColl, out lCollRel, out lCollAttr));
-			Assert.Equal("12", lCollRel.Rows.Cast<DataRow>().Single()["IDSHIFTRELTYPE"].ToString());
+			Assert.Equal(new[] { "12", "12" }, Col(lCollRel, "IDSHIFTRELTYPE"));
 
 			DataTable lCov, lCovDetails;
 			Assert.True(DataCore.GetLimitCovenantsShifts2(mDb, 1, 1, "CZ", out lCov, out lCovDetails));
@@ -201,7 +201,8 @@ namespace EldeRio.Tests
 			Assert.Equal(4, DataCore.GetOverDrawLimitValues(mDb, 1).Rows.Count);
 			DataTable lDraws = DataCore.GetOverDrawings(mDb, 1);
 			Assert.Equal(new[] { "Alfa Stroj a.s.(12345678)", "Dvořák Petr(7001011234) + Beta Invest s.r.o.(87654321)" }, Col(lDraws, "PARTNER"));
-			Assert.Equal(400000m, Convert.ToDecimal(lDraws.Rows[0]["LIMITEUR"]));
+			// v EUR aktualnim kurzem (24,5)
+			Assert.Equal(489795.92m, Math.Round(Convert.ToDecimal(lDraws.Rows[0]["LIMITEUR"]), 2));
 			Assert.Equal("Přečerpání sublimitů schváleno do 30.6.2024.", DataCore.GetOverLimitNote(mDb, 1));
 		}
 

@@ -167,6 +167,20 @@ namespace EldeRio.Tests
 				Assert.Equal("Client: ACME Holding a.s. Z and Z, Z", lDoc.MainDocumentPart.Document.Body.InnerText);
 		}
 
+		[Fact]
+		public void ConcurrentSessionsAreKept()
+		{
+			DocxManager lManager = new DocxManager();
+			byte[] lDoc = Doc(new Paragraph(new Run(new Text("#A#"))));
+			System.Threading.Tasks.Parallel.For(0, 4, i => {
+				for (int j = 0; j < 500; j++) {
+					string lSession = lManager.OpenWord(lDoc);
+					lManager.DeletePlaceMark(lSession, "A");
+					lManager.CloseWord(lSession);
+				}
+			});
+		}
+
 		private static WordprocessingDocument Open(byte[] aFile)
 		{
 			return WordprocessingDocument.Open(new MemoryStream(aFile), false);

@@ -18,7 +18,7 @@ namespace EldeRio.Tests
 
 		private static string AllText(byte[] aPdf)
 		{
-			return string.Join("\n", Enumerable.Range(1, new PdfReader(aPdf).NumberOfPages).Select(p => PdfTests.Text(aPdf, p))).Replace("\r", "");
+			return string.Concat(Enumerable.Range(1, new PdfReader(aPdf).NumberOfPages).Select(p => PdfTests.Text(aPdf, p))).Replace("\r", "");
 		}
 
 		private string Export(string aExportType, string aCodeLanguage, long aIdApprovalProcedure = 1)
@@ -59,6 +59,8 @@ namespace EldeRio.Tests
 			Assert.Contains("Borrower\n#1 Alfa Stroj a.s. + #2 Dvořák Petr (Co-signer: Beta Invest s.r.o.)\nLimit type\nFX/Derivatives\nOld conditions\nYes\n", lText);
 			Assert.Contains("Borrower\n#1 Alfa Stroj a.s. (Co-signer: Malá Jana)\nLimit type\nLoans\n", lText);
 			Assert.Contains("Amount\nBooking value 5 000 000.00.CZK (Face value 5 000 000.00.CZK)\nPurpose\nWorking capital\n", lText);
+			// ucel 09 (refinancovani) bez vazby na ucel refinancovani
+			Assert.Contains("Purpose\nRefinancing\nRefinancing purpose relation:\nRefinanced creditor:\nRefinanced credit:\n", lText);
 			// FX limit: MTM ztrata; ramec: cerpani pres sublimity, promenna sazba, poplatky, dokumentace
 			Assert.Contains("\nMTM loss\n", lText);
 			Assert.Contains("Drawing as\nFrame Overdraft 1:, Bank guarantee 2:\n", lText);
@@ -99,6 +101,11 @@ namespace EldeRio.Tests
 			Assert.Contains("Overdraft 10 000 000,00  CZK (originally 9 000 000,00 EUR)\nBank guarantee 200 000,00 EUR\nVariable\nFloating\nPRIBOR 3M + 1,5 %\n", lText);
 			Assert.Contains("Foreign law: 272 (originally 271)", lText);
 			Assert.Contains(" - Guarantee\n Guarantor: Beta Invest s.r.o. (87654321),  Guaranteed amount: 5 000 000.00", lText);
+			// ramec: zavaznost, zmena jen popisu promenne sazby, smazany sublimit; typ nemovitosti driv prazdny; smazane zajisteni bez banky, meny a typu
+			Assert.Contains("Committed / Uncommitted\nCommitted (originally Uncommitted)\nDrawing as\nKontokorent, Záruky, Deleted (Starý kontokorent)\n", lText);
+			Assert.Contains("Amount\n30 000 000,00 CZK\nPRIBOR 3M + 1,5 % (originally 30 000 000,00 CZK\nPRIBOR 1M + 2 %)\n", lText);
+			Assert.Contains("Real estate type: Production hall (originally ),", lText);
+			Assert.Contains("Deleted (Sklad Ostrava)\n Value: 8 000 000.00,  Currency: ,  Insured: No,  Real estate type: ,  Bank: ,", lText);
 		}
 
 		[Fact]

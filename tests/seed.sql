@@ -23,6 +23,7 @@ INSERT INTO RM_LIST VALUES
   (112, 2, 'C_TC_LT_LOAN', 'Úvěry', 'Loans', NULL, '2000-01-01', '9999-12-31'),
   (121, 3, 'C_TC_LP_STD', 'Standardní', 'Standard', NULL, '2000-01-01', '9999-12-31'),
   (131, 4, 'C_TC_COM_Y', 'Závazný', 'Committed', NULL, '2000-01-01', '9999-12-31'),
+  (132, 4, 'C_TC_COM_N', 'Nezávazný', 'Uncommitted', NULL, '2000-01-01', '9999-12-31'),
   (141, 5, 'C_LAW_CZ', 'České', 'Czech', NULL, '2000-01-01', '9999-12-31'),
   (151, 6, 'C_LANG_CZ', 'čeština', 'Czech', NULL, '2000-01-01', '9999-12-31'),
   (161, 7, 'MIDAS', 'Midas', 'Midas', NULL, '2000-01-01', '9999-12-31'),
@@ -30,6 +31,7 @@ INSERT INTO RM_LIST VALUES
   (181, 9, 'C_TC_VAR1', 'Pevná', 'Fixed', NULL, '2000-01-01', '9999-12-31'),
   (182, 9, 'C_TC_VAR2', 'Pohyblivá', 'Floating', NULL, '2000-01-01', '9999-12-31'),
   (191, 10, 'C_TC_PU_WC', 'Provozní financování', 'Working capital', NULL, '2000-01-01', '9999-12-31'),
+  (192, 10, 'C_TC_PURPOSE_09', 'Refinancování', 'Refinancing', NULL, '2000-01-01', '9999-12-31'),
   (201, 11, 'C_TC_DEV_LTV', 'Překročení LTV', 'LTV exceeded', NULL, '2000-01-01', '9999-12-31'),
   (211, 12, 'C_TC_CT_RE', 'Zástava nemovitosti', 'Real estate pledge', NULL, '2000-01-01', '9999-12-31'),
   (212, 12, 'C_TC_CT_GUAR', 'Ručení', 'Guarantee', NULL, '2000-01-01', '9999-12-31'),
@@ -76,7 +78,7 @@ INSERT INTO RM_DOCUMENTITEMEX VALUES (1, 1), (5, 1);
 INSERT INTO ID_CORPLIMITPROPERTY (IDDOCUMENTITEM, LIMITNAME, IDPRODUCT, IDLIMITCURRENCY, IDLIMITTREE, IDLENDINGPOLICY, IDCOMMITED, IDLAW, IDLANGUAGE, IDBANKSYSTEM, IDVARIABLE, VARIABLEDESCR,
   PROCESSINGFEE, IDPROCFEECURRENCY, PROCFEEDESCR, COMMITEMENTFEE, ADMINISTRATIONFEE, IDADMINFEECURRENCY, ADMINFEEDESCR, IDCREDITPURPOSE, PURPOSE) VALUES
   (1, 'Derivátový limit', 101, 1, 111, 121, 131, 141, 151, 161, 181, NULL, '10000', 171, 'jednorázově', 'None', '500', 171, 'měsíčně', 191, 'Zajištění kurzového rizika'),
-  (2, 'Rámcový úvěr', 102, 1, 112, 121, 131, 141, 151, 161, 182, 'PRIBOR 3M + 1,5 %', '0.5', 171, NULL, '0.25', 'Není', NULL, NULL, 191, 'Financování provozu'),
+  (2, 'Rámcový úvěr', 102, 1, 112, 121, 131, 141, 151, 161, 182, 'PRIBOR 3M + 1,5 %', '0.5', 171, NULL, '0.25', 'Není', NULL, NULL, 192, 'Financování provozu'),
   (3, 'Leasing', 106, 1, 112, 121, 131, 141, 151, 161, 181, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL),
   (4, 'Zrušený limit', 101, 1, 111, 121, 131, 141, 151, 161, 181, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL);
 INSERT INTO ID_PRODUCTCATEGORYTYPE VALUES (1, 'FRAME'), (6, 'NOTTORTELIX');
@@ -153,12 +155,14 @@ INSERT INTO ID_CORPLIMITATTRIBUTE VALUES
 -- atribut 4 (rozhodne pravo) je videt jen pri cizim pravu = Ano
 INSERT INTO ID_LIMITATTRIBUTECOND VALUES (1, 3, 4, 271, '2000-01-01', '9999-12-31');
 
--- Zajisteni: 1 nemovitost (ramec pres sublimit 1 a limit 1), 2 ruceni (ramec); ovladaci prvky typu nemovitost, pojistitel jen pri pojisteni
+-- Zajisteni: 1 nemovitost (ramec pres sublimit 1 a limit 1), 2 ruceni (ramec), 3 sklad bez banky, meny a typu (vazba na limit 1 zrusena); ovladaci prvky typu nemovitost, pojistitel jen pri pojisteni
 INSERT INTO ID_KZTYPECODE VALUES ('KZ01', 'Zástava nemovitosti'), ('KZ05', 'Ručitelské prohlášení');
 INSERT INTO ID_CORPLIMITCOLLATERAL VALUES
   (1, 211, 'Výrobní hala Brno', 'KZ01', 1, 1, 1, 1, 'CZ', 15000000, '2024-01-05', 'Y', 'Kooperativa', 311, '2024-01-05', '2000-01-01', '9999-12-31'),
-  (2, 212, 'Ručení Beta Invest', 'KZ05', 2, 3, NULL, 1, 'CZ', 5000000, NULL, 'N', NULL, NULL, '2024-01-06', '2000-01-01', '9999-12-31');
-INSERT INTO ID_CORPLIMITCOLLATERALREL VALUES (1, 1, 2, 1, '2000-01-01', '9999-12-31'), (2, 2, 2, NULL, '2000-01-01', '9999-12-31'), (3, 1, 1, NULL, '2000-01-01', '9999-12-31');
+  (2, 212, 'Ručení Beta Invest', 'KZ05', 2, 3, NULL, 1, 'CZ', 5000000, NULL, 'N', NULL, NULL, '2024-01-06', '2000-01-01', '9999-12-31'),
+  (3, 211, 'Sklad Ostrava', 'KZ01', 3, NULL, NULL, NULL, NULL, 8000000, NULL, 'N', NULL, NULL, '2019-01-05', '2000-01-01', '9999-12-31');
+INSERT INTO ID_CORPLIMITCOLLATERALREL VALUES (1, 1, 2, 1, '2000-01-01', '9999-12-31'), (2, 2, 2, NULL, '2000-01-01', '9999-12-31'), (3, 1, 1, NULL, '2000-01-01', '9999-12-31'),
+  (4, 3, 1, NULL, '2000-01-01', '2020-12-31');
 INSERT INTO ID_CORPCOLLATTRCONTROL VALUES
   (1, 211, 'VALUE', 'NUMBER', 'Value', 'Hodnota', 'Value', NULL, 1, '2000-01-01', '9999-12-31'),
   (2, 211, 'IDCURRENCY', 'IDCURRENCY', 'Currency', 'Měna', 'Currency', NULL, 2, '2000-01-01', '9999-12-31'),
@@ -186,7 +190,9 @@ INSERT INTO ID_SHIFTRELATION VALUES
   (4, 'ID_CORPLIMITCOLLATERAL', 2, 1, 11, '2000-01-01', '9999-12-31'),
   (5, 'ID_CORPLIMITCOLLATERALREL', 3, 1, 12, '2000-01-01', '9999-12-31'),
   (6, 'ID_COVENANTPARTNERREL', 2, 1, 11, '2000-01-01', '9999-12-31'),
-  (7, 'ID_CORPSUBLIMIT', 1, 1, 11, '2000-01-01', '2020-12-31');
+  (7, 'ID_CORPSUBLIMIT', 1, 1, 11, '2000-01-01', '2020-12-31'),
+  (8, 'ID_CORPLIMITCOLLATERALREL', 4, 1, 12, '2000-01-01', '9999-12-31'),
+  (9, 'ID_CORPSUBLIMIT', 3, 1, 12, '2000-01-01', '9999-12-31');
 INSERT INTO ID_SHIFTPROPERTY VALUES
   (1, 'ID_CORPSUBLIMIT', 'NEW', 1, 1, 9000000, NULL, NULL, '2000-01-01', '9999-12-31'),
   (2, 'ID_CORPSUBLIMIT', 'IDCURRENCY', 1, 1, 2, NULL, NULL, '2000-01-01', '9999-12-31'),
@@ -195,7 +201,9 @@ INSERT INTO ID_SHIFTPROPERTY VALUES
   (5, 'ID_CORPLIMITCOLLATERAL', 'VALUE', 1, 1, 14000000, NULL, NULL, '2000-01-01', '9999-12-31'),
   (6, 'ID_CORPLIMITPARTNERCOVENANT', 'IDOPERATOR', 1, 1, 232, NULL, NULL, '2000-01-01', '9999-12-31'),
   (7, 'ID_CORPLIMITPARTNERCOVENANT', 'CHECKDATE', 1, 1, NULL, NULL, '2023-06-30', '2000-01-01', '9999-12-31'),
-  (8, 'ID_CORPLIMITPROPERTY', 'IDBANKSYSTEM', 1, 1, 161, NULL, NULL, '2000-01-01', '2020-12-31');
+  (8, 'ID_CORPLIMITPROPERTY', 'IDBANKSYSTEM', 1, 1, 161, NULL, NULL, '2000-01-01', '2020-12-31'),
+  (9, 'ID_CORPLIMITPROPERTY', 'IDCOMMITED', 2, 1, 132, NULL, NULL, '2000-01-01', '9999-12-31'),
+  (10, 'ID_CORPLIMITCOLLATERAL', 'IDREALESTATETYPE', 1, 1, NULL, NULL, NULL, '2000-01-01', '9999-12-31');
 INSERT INTO ID_SHIFTATTRIBUTE VALUES (1, 1, 1, NULL, '6 měsíců', '2000-01-01', '9999-12-31'), (2, 3, 1, 271, '271', '2000-01-01', '9999-12-31');
 INSERT INTO ID_SHIFTLIMPARTNER VALUES (1, 1, 4, 1, 12, '2000-01-01', '9999-12-31'), (2, 1, 2, 1, 11, '2000-01-01', '9999-12-31');
 

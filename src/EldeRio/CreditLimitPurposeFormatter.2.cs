@@ -45,7 +45,7 @@ namespace EldeRio {
                 sb.Append("[TACb]Deleted[N] (" + dr["NAME"].ToString() + ")");
                 foreach (DataRow currencyRow in aCurrencyForDrawings.Select("IDCORPSUBLIMIT = " + dr["IDCORPSUBLIMIT"].ToString())) {
                     dtGroupAttributes = DataCore.GetGroupAttributes(aDb, Convert.ToInt64(currencyRow["IDCORPLIMITATTRGROUP"]), true, aCodeLanguage);
-                    if (dtGroupAttributes.Rows.Count > 0) {
+                    if (dtGroupAttributes.Rows.Count > 0 && dtGroupAttributes.Rows[0]["IDCORPLIMITATTRIBUTE"] != DBNull.Value) {
                         DataRow[] drs2 = aShiftAttributes.Select("IDCORPLIMITATTRIBUTE = " + dtGroupAttributes.Rows[0]["IDCORPLIMITATTRIBUTE"].ToString());
                         if (drs2.Length > 0)
                             sb.Append(" [TACb]" + dtGroupAttributes.Rows[0]["VALUE"].ToString() + "[N] (originally " + drs2[0]["ORIGINALVALUE"].ToString() + ")");
@@ -117,7 +117,7 @@ namespace EldeRio {
                 sb.Append(Format2.NumberToString(aDb, aLimit) + " " + aCurrency
                     + (aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + aLimitRow["VariableDescr"].ToString() : ""));
                 if (aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length > 0
-                    && aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0)
+                    || aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0)
                     sb.Append("[N] (originally " + Format2.NumberToString(aDb, aLimit) + " " + aCurrency
                         + (aBasicInfoShifts.Select("COLUMNNAME = 'IDVARIABLE' AND IDSHIFTTYPE = 1").Length == 0
                             && aLimitRow["IdVariable"].ToString().Equals(DataCore.GetIdListByCode(aDb, "C_TC_VARIABLE", "C_TC_VAR2").ToString()) ? "\n" + (aBasicInfoShifts.Select("COLUMNNAME = 'VARIABLEDESCR' AND IDSHIFTTYPE = 1").Length > 0
@@ -208,10 +208,10 @@ namespace EldeRio {
                                 break;
                             case "IDLIST":
                                 if (drs.Length>0) {
-                                    if (Format2.IsValidInteger(collRow[controlRow["COLUMNNAME"].ToString()].ToString()) && Format2.IsValidInteger(drs[0]["ORIGINALNVALUE"].ToString()))
+                                    if (Format2.IsValidInteger(collRow[controlRow["COLUMNNAME"].ToString()].ToString()) || Format2.IsValidInteger(drs[0]["ORIGINALNVALUE"].ToString()))
                                         sb.Append(" [TACi]" + controlRow["NAME" + aCodeLanguage].ToString() + "[N]: [TACb]" + DataCore.GetListItemName(aDb, controlRow["LISTCODE"].ToString(),
-                                            Convert.ToInt64(collRow[controlRow["COLUMNNAME"].ToString()]), aCodeLanguage) + "[N] (originally " + DataCore.GetListItemName(aDb, controlRow["LISTCODE"].ToString(),
-                                            Convert.ToInt64(drs[0]["ORIGINALNVALUE"]), aCodeLanguage) + ")");
+                                            collRow[controlRow["COLUMNNAME"].ToString()], aCodeLanguage) + "[N] (originally " + DataCore.GetListItemName(aDb, controlRow["LISTCODE"].ToString(),
+                                            drs[0]["ORIGINALNVALUE"], aCodeLanguage) + ")");
                                     else sb.Append(" [TACi]" + controlRow["NAME" + aCodeLanguage].ToString() + "[N]:");
                                 } else {
                                     if (Format2.IsValidInteger(collRow[controlRow["COLUMNNAME"].ToString()].ToString()))
@@ -275,16 +275,16 @@ namespace EldeRio {
                         first = false;
                         switch (controlRow["DATATYPE"].ToString()) {
                             case "IDBANK":
-                                sb.Append(" [TACi]" + controlRow["NAME" + aCodeLanguage].ToString() + "[N]: " + DataCore.GetBankItemCodeCombi(aDb, Convert.ToInt64(collShiftRow[controlRow["COLUMNNAME"].ToString()])));
+                                sb.Append(" [TACi]" + controlRow["NAME" + aCodeLanguage].ToString() + "[N]: " + DataCore.GetBankItemCodeCombi(aDb, collShiftRow[controlRow["COLUMNNAME"].ToString()]));
                                 break;
                             case "IDCURRENCY":
-                                sb.Append(" [TACi]" + controlRow["NAME" + aCodeLanguage].ToString() + "[N]: " + DataCore.GetCurrencyCode(aDb, Convert.ToInt64(collShiftRow[controlRow["COLUMNNAME"].ToString()])));
+                                sb.Append(" [TACi]" + controlRow["NAME" + aCodeLanguage].ToString() + "[N]: " + DataCore.GetCurrencyCode(aDb, collShiftRow[controlRow["COLUMNNAME"].ToString()]));
                                 break;
                             case "COUNTRY":
                                 sb.Append(" [TACi]" + controlRow["NAME" + aCodeLanguage].ToString() + "[N]: " + DataCore.GetCountryName(aDb, collShiftRow[controlRow["COLUMNNAME"].ToString()].ToString()));
                                 break;
                             case "IDLIST":
-                                sb.Append(" [TACi]" + controlRow["NAME" + aCodeLanguage].ToString() + "[N]: " + DataCore.GetListItemName(aDb, controlRow["LISTCODE"].ToString(), Convert.ToInt64(collShiftRow[controlRow["COLUMNNAME"].ToString()]), aCodeLanguage));
+                                sb.Append(" [TACi]" + controlRow["NAME" + aCodeLanguage].ToString() + "[N]: " + DataCore.GetListItemName(aDb, controlRow["LISTCODE"].ToString(), collShiftRow[controlRow["COLUMNNAME"].ToString()], aCodeLanguage));
                                 break;
                             case "LONGSTRING":
                             case "STRING":

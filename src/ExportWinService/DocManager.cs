@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
+using System.Threading;
 
 using cz.belletix.OpenXML;
 using cz.belletix.OpenXML.LibXLSX;
@@ -10,11 +12,11 @@ namespace EldeRio
 {
   public class DocxManager
   {
-    private static Dictionary<string, DOCX> mDocxCache;
-    private static Dictionary<string, DOCX> DocxCache {
+    private static ConcurrentDictionary<string, DOCX> mDocxCache;
+    private static IDictionary<string, DOCX> DocxCache {
       get {
         if (mDocxCache == null)
-          mDocxCache = new Dictionary<string, DOCX>();
+          Interlocked.CompareExchange(ref mDocxCache, new ConcurrentDictionary<string, DOCX>(), null);
         return mDocxCache;
       }
     }

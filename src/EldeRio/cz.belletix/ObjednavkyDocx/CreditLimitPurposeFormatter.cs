@@ -81,7 +81,7 @@ namespace EldeRio
                         if (aBold) lReturn.Append("[TACb]");
                         lReturn.Append(DataCore.GetString("Limit_SpecRefCredit", aCodeLanguage) + ":");
                         lReturn.Append(aLimit["SPECREFCREDIT"].ToString());
-                        if (DataCore.GetListItemCode(aDb, "C_TC_REFINPREL", System.Convert.ToInt64(aLimit["IDREFINPURPREL"])) == "C_TC_REFINPREL_01")
+                        if (aLimit["IDREFINPURPREL"] != DBNull.Value && DataCore.GetListItemCode(aDb, "C_TC_REFINPREL", System.Convert.ToInt64(aLimit["IDREFINPURPREL"])) == "C_TC_REFINPREL_01")
                         {
                             lReturn.Append("\n");
                             if (aBold) lReturn.Append("[TACb]");
