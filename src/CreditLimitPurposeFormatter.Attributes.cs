@@ -375,11 +375,11 @@ namespace EldeRio
                     bool hasCollat = atribs.Select("LISTGROUPCODE = 'COLLATERAL'").Length != 0;
                     bool haveParams = false;
                     StringBuilder sbAttributes = new StringBuilder();
-                    string attrTexto = "";
-                    string lastAttrTexto = "";
+                    string attrText = "";
+                    string lastAttrText = "";
                     foreach (DataRow drAttr in atribs.Rows)
                     {
-                        attrTexto = "";
+                        attrText = "";
                         if (belongsTo == false | first == true)
                         {
                             bool sameName = first == true && dr["GROUPNAME"].ToString().Trim().ToLower().Equals(drAttr["NAME"].ToString().Trim().ToLower());
@@ -388,30 +388,30 @@ namespace EldeRio
                                 string value = DataCore.GetListItemName(aDb, drAttr["LISTGROUPCODE"].ToString(), Convert.ToInt32(drAttr["IDLIST"]), aCodeLanguage, false);
                                 if (value.ToUpper().Trim() != "NO" && value.ToUpper().Trim() != "NE")
                                 {
-                                    attrTexto = value;
+                                    attrText = value;
                                 }
                             }
                             else if (drAttr["VALUETYPE"].ToString() == "MULTILIST" && drAttr["VALUE"].ToString().Length > 0)
                             {
-                                attrTexto = DataCore.GetMultiAttributeText(aDb, drAttr["LISTGROUPCODE"].ToString(), drAttr["VALUE"].ToString(), aCodeLanguage);
+                                attrText = DataCore.GetMultiAttributeText(aDb, drAttr["LISTGROUPCODE"].ToString(), drAttr["VALUE"].ToString(), aCodeLanguage);
                             }
                             else if (drAttr["VALIDATETYPE"].ToString() == "NUMBER" && Format2.IsValidInteger(drAttr["VALUE"].ToString()))
                             {
-                                attrTexto = Format2.NumberToString(aDb,drAttr["VALUE"].ToString(), 0);
+                                attrText = Format2.NumberToString(aDb,drAttr["VALUE"].ToString(), 0);
                             }
                             else if (drAttr["VALUE"].ToString().ToUpper().Trim() != "NO" && drAttr["VALUE"].ToString().ToUpper().Trim() != "NE")
                             {
-                                attrTexto = drAttr["VALUE"].ToString();
+                                attrText = drAttr["VALUE"].ToString();
                             }
 
-                            if (!string.IsNullOrEmpty(attrTexto))
+                            if (!string.IsNullOrEmpty(attrText))
                             {
                                 if (!first)
                                     sbAttributes.Append(", ");
                                 sbAttributes.Append("\nß");
-                                sameName = sameName || lastAttrTexto.ToUpper().Trim() == drAttr["NAME"].ToString().ToUpper().Trim();
-                                sbAttributes.Append((sameName ? "" : " [TACi]" + drAttr["NAME"].ToString() + "[N]: ") + attrTexto);
-                                lastAttrTexto = attrTexto;
+                                sameName = sameName || lastAttrText.ToUpper().Trim() == drAttr["NAME"].ToString().ToUpper().Trim();
+                                sbAttributes.Append((sameName ? "" : " [TACi]" + drAttr["NAME"].ToString() + "[N]: ") + attrText);
+                                lastAttrText = attrText;
                                 if (first & hasCollat)
                                 {
                                     object collIdlist = atribs.Select("LISTGROUPCODE = 'COLLATERAL'")[0]["IDLIST"];
@@ -453,7 +453,7 @@ namespace EldeRio
             return sb.Insert(0, "Frame ").ToString();
         }
 
-        // nowa implementace
+        // nová implementace
         private static string GetFrameDrawingAsNew(cz.belletix.db.DBLib aDb, DataTable aSublimits, DataTable aCurrencyForDrawings, string aCodeLanguage)
         {
             StringBuilder sb = new StringBuilder();

@@ -311,7 +311,7 @@ namespace EldeRio
         private void FillRorwaTables(DBLib aDb, long aIdFolder, long aIdApprovalProcedure, CreditLimitPurposeFormatter aDocx, string aTmpPath, bool aDeleteTemps, string aCodeLanguage, Logger aLog)
         {
             long lUSDocId;
-            DataTable lUASDocs;
+            DataTable lUSDocs;
             string lTmpFilePath;
             ExcelFile lExFile;
 
@@ -320,10 +320,10 @@ namespace EldeRio
                 else
             lUSDocId = DataCore.GetFolderDocumentId(aDb, aIdFolder, false, "C_OLI/001");
 
-            lUASDocs = DataCore.GetDocumentUSDocs(aDb, lUSDocId, aIdApprovalProcedure, aCodeLanguage);
+            lUSDocs = DataCore.GetDocumentUSDocs(aDb, lUSDocId, aIdApprovalProcedure, aCodeLanguage);
 
 
-            foreach (DataRow row in lUASDocs.Rows)
+            foreach (DataRow row in lUSDocs.Rows)
             {
                 lTmpFilePath = exportCore.WriteUSDocToFile(aDb, aTmpPath, Convert.ToInt64(row["IDUSDOC"]), aLog);
 
@@ -455,9 +455,9 @@ namespace EldeRio
         {
             DataTable lTableAnalyses = DataCore.GetFolderAnalyses(aDb, aIdFolder, aIdApprovalProcedure);
             long lIdUSDoc;
-            string rMsg;
+            string lFileName;
             byte[] lContent;
-            CreditLimitPurposeFormatter aDocxPart;
+            CreditLimitPurposeFormatter lDocxPart;
             string lPartSesId;
 
 
@@ -473,15 +473,15 @@ namespace EldeRio
 
                     lIdUSDoc = DataCore.GetMainAnalysisIdUSDoc(aDb, Convert.ToInt64(row["IDANALYSIS"]), aIdApprovalProcedure);
 
-                    lContent = exportCore.GetUSDocFileContent(aDb, lIdUSDoc, out rMsg, aLog);
+                    lContent = exportCore.GetUSDocFileContent(aDb, lIdUSDoc, out lFileName, aLog);
 
-                    if (rMsg.IndexOf(".docx") > 0)
+                    if (lFileName.IndexOf(".docx") > 0)
                     {
                         aDocx.InsertBeforePlacemark(lSesId, "ANALYSIS_PART");
                         aDocx.Substitute(new string[] { "PART_IDENT" }, new string[] { row["PARTNER"].ToString() });
 
-                        aDocxPart = new CreditLimitPurposeFormatter();
-                        lPartSesId = aDocxPart.OpenWord(lContent);
+                        lDocxPart = new CreditLimitPurposeFormatter();
+                        lPartSesId = lDocxPart.OpenWord(lContent);
 
                         if (string.IsNullOrEmpty(lPartSesId))
                         {

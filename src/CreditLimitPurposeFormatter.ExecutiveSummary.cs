@@ -16,13 +16,13 @@ namespace EldeRio
         private static void CreateExecutiveSummary(cz.belletix.db.DBLib aDb, long aIdFolder, long aIdApprovalProcedure, CreditLimitPurposeFormatter aDocx, bool local, string aCodeLanguage) {
             //selects the last approved version or the current version
             bool isMPProcedureApproved = DataCore.IsMainApprovalProcedureApproved(aDb, aIdApprovalProcedure);
-            long idDocumentAfmEs = (isMPProcedureApproved ?
+            long idExecutiveSummaryDocument = (isMPProcedureApproved ?
                 DataCore.GetApprovedDocumentId(aDb, aIdFolder, aIdApprovalProcedure, "C_EXEC/001") :
                 DataCore.GetFolderDocumentId(aDb, aIdFolder, false, "C_EXEC/001"));
-            isrExecutiveSummary es = new isrExecutiveSummary(aDb, idDocumentAfmEs, aCodeLanguage);
-            DataTable dtAPWE = DataCore.GetApprovalProcedureInfo(aDb, aIdApprovalProcedure);
+            isrExecutiveSummary es = new isrExecutiveSummary(aDb, idExecutiveSummaryDocument, aCodeLanguage);
+            DataTable dtApprovalInfo = DataCore.GetApprovalProcedureInfo(aDb, aIdApprovalProcedure);
 
-            string idText = DataCore.GetFolderCode(aDb, aIdFolder) + ", " + Format2.DateToStringShortSafe(aDb, dtAPWE.Rows[0]["CREATEDAT"]) + " - " + Format2.DateToStringShortSafe(aDb, dtAPWE.Rows[0]["DATECLOSED"]);
+            string idText = DataCore.GetFolderCode(aDb, aIdFolder) + ", " + Format2.DateToStringShortSafe(aDb, dtApprovalInfo.Rows[0]["CREATEDAT"]) + " - " + Format2.DateToStringShortSafe(aDb, dtApprovalInfo.Rows[0]["DATECLOSED"]);
 
             aDocx.Substitute(new string[] { "ZAP" }, new string[] { idText });
 
@@ -448,11 +448,11 @@ namespace EldeRio
         private void FillExecutiveSummaryPart(cz.belletix.db.DBLib aDb, long aIdFolder, long aIdApprovalProcedure, CreditLimitPurposeFormatter aDocx, string aTmpPath, bool aDeleteTemps, string aCodeLanguage, Logger aLog) {
             //selects the last approved version or the current version
             bool isMPProcedureApproved = DataCore.IsMainApprovalProcedureApproved(aDb, aIdApprovalProcedure);
-            long idDocumentAfmEs = (isMPProcedureApproved ?
+            long idExecutiveSummaryDocument = (isMPProcedureApproved ?
                 DataCore.GetApprovedDocumentId(aDb, aIdFolder, aIdApprovalProcedure, "C_EXEC/001") :
                 DataCore.GetFolderDocumentId(aDb, aIdFolder, false, "C_EXEC/001"));
-            isrExecutiveSummary es = new isrExecutiveSummary(aDb, idDocumentAfmEs, aCodeLanguage);
-            DataTable dtAPWE = DataCore.GetApprovalProcedureInfo(aDb, aIdApprovalProcedure);
+            isrExecutiveSummary es = new isrExecutiveSummary(aDb, idExecutiveSummaryDocument, aCodeLanguage);
+            DataTable dtApprovalInfo = DataCore.GetApprovalProcedureInfo(aDb, aIdApprovalProcedure);
 
             aDocx.SubstituteText("ANA02", es.ManagementStrategy);
             aDocx.SubstituteText("ANA03", es.CollateralRating);

@@ -10,15 +10,15 @@ namespace EldeRio
     {
         private static void CreateExecutiveSummaryBigShift(DBLib aDb, long aIdFolder, long aIdApprovalProcedure, CreditLimitPurposeFormatter aDocx, bool local, string aCodeLanguage)
         {
-            Boolean bIsTMPL = DataCore.IsMainApprovalProcedureApproved(aDb, aIdApprovalProcedure);
-            long lIdExecutiveSummaryDocument = bIsTMPL ? DataCore.GetApprovedDocumentId(aDb, aIdFolder, aIdApprovalProcedure, "C_EXEC/001") : DataCore.GetFolderDocumentId(aDb, aIdFolder, false, "C_EXEC/001");
+            Boolean bIsApproved = DataCore.IsMainApprovalProcedureApproved(aDb, aIdApprovalProcedure);
+            long lIdExecutiveSummaryDocument = bIsApproved ? DataCore.GetApprovedDocumentId(aDb, aIdFolder, aIdApprovalProcedure, "C_EXEC/001") : DataCore.GetFolderDocumentId(aDb, aIdFolder, false, "C_EXEC/001");
             isrExecutiveSummary ExecSum = new isrExecutiveSummary(aDb, lIdExecutiveSummaryDocument, aCodeLanguage);
             DataTable dtAPrpInfo = DataCore.GetApprovalProcedureInfo(aDb, aIdApprovalProcedure);
             String sFolderCode = DataCore.GetFolderCode(aDb, aIdFolder) + ", " + Format2.DateToStringShortSafe(aDb, dtAPrpInfo.Rows[0]["CREATEDAT"]) + " - " + Format2.DateToStringShortSafe(aDb, dtAPrpInfo.Rows[0]["DATECLOSED"]);
             aDocx.Substitute(new String[] { "ZAP" }, new String[] { sFolderCode });
             aDocx.SubstituteText("ANA01", ExecSum.Synopsis);
             // limity
-            DataTable dtLimits = DataCore.GetTORTELIXLimits(aDb, bIsTMPL ? DataCore.GetApprovedDocumentId(aDb, aIdFolder, aIdApprovalProcedure, "C_OLI/001") : DataCore.GetFolderDocumentId(aDb, aIdFolder, false, "C_OLI/001"), aCodeLanguage);
+            DataTable dtLimits = DataCore.GetTORTELIXLimits(aDb, bIsApproved ? DataCore.GetApprovedDocumentId(aDb, aIdFolder, aIdApprovalProcedure, "C_OLI/001") : DataCore.GetFolderDocumentId(aDb, aIdFolder, false, "C_OLI/001"), aCodeLanguage);
             DataTable dtTac;
             Dictionary<String, String> dPartners = isrEssApprovalFolder.GetPartnerNumsForExport(aDb, aIdApprovalProcedure);
             Boolean bIsBookingValue = isrEssApprovalFolder.IsProcedureBookingValue(aDb, aIdApprovalProcedure);

@@ -19,7 +19,7 @@ namespace EldeRio
                                      ? DataCore.GetApprovedDocumentId(aDb, aIdFolder, aIdApprovalProcedure, "C_EXEC/001" )
                                      : DataCore.GetFolderDocumentId( aDb, aIdFolder, false, "C_EXEC/001")
                                   );
-            isrExecutiveSummary mSynopsis = new isrExecutiveSummary(aDb, idDocSynopsis, aCodeLanguage);
+            isrExecutiveSummary lSynopsis = new isrExecutiveSummary(aDb, idDocSynopsis, aCodeLanguage);
 
             System.Data.DataTable dt1 = DataCore.GetApprovalProcedureInfo(aDb, aIdApprovalProcedure);
             string strIdFolder = DataCore.GetFolderCode(aDb, aIdFolder) + ", "
@@ -28,7 +28,7 @@ namespace EldeRio
             aDocx.Substitute(new string[] { "ZAP" }, new string[] { strIdFolder });
 
             // Synopsis
-            aDocx.SubstituteText("ANA01", mSynopsis.Synopsis);
+            aDocx.SubstituteText("ANA01", lSynopsis.Synopsis);
 
             long idOLIDocument = approved
                                      ? DataCore.GetApprovedDocumentId(aDb, aIdFolder, aIdApprovalProcedure, "C_OLI/001")

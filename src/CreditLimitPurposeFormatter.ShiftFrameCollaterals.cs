@@ -166,7 +166,7 @@ namespace EldeRio {
             bool first;
 
             foreach (DataRow collRow in aCollaterals.Rows) {
-                if (aSublimits != null) {                   // if null, posouwátme limit
+                if (aSublimits != null) {                   // if null, posouváme limit
                     dtCollSublimits = DataCore.GetCollateralSublimitRels(aDb, Convert.ToInt64(collRow["IDCORPLIMITCOLLATERAL"]), aIdDocumentItem);
                     foreach (DataRow collSublimitRow in dtCollSublimits.Rows)
                         sb.Append(collSublimitRow["SUBLIMIT"].ToString() + ", ");

@@ -23,9 +23,9 @@ namespace EldeRio
 
     private DOCX GetWord(string SessionID) {
       try {
-        DOCX Xls = (DOCX)DocxCache[SessionID];
-        if (Xls != null)
-          return Xls;
+        DOCX Doc = (DOCX)DocxCache[SessionID];
+        if (Doc != null)
+          return Doc;
         else
           throw new Exception("Platnost session vypršela");
       }

@@ -154,7 +154,7 @@ namespace EldeRio
             if (mObjectProperties == null)
             {
                 mObjectProperties = new DataTable();
-                // características objektu
+                // vlastnosti objektu
                 string SQL = "SELECT V.NUMERICVALUE, V.DATEVALUE, V.STRINGVALUE, V.BOOLEANVALUE, V.TEXTVALUE, P.IDPROPERTY, P.CODE "
                     + "FROM ID_VALUE V JOIN ID_PROPERTY P ON (P.IDPROPERTY = V.IDPROPERTY) WHERE IDDOCUMENT = "
                     + mID.ToString() + " AND SYSDATE BETWEEN VALIDFROM AND VALIDTO";
@@ -165,8 +165,8 @@ namespace EldeRio
 
         private object GetMyProperty(string aPropertyCode, string aValueType)
         {
-            DataRow[] myVlstnosti = GetMyAllProperties().Select("CODE IN ('" + aPropertyCode + "')");
-            if (myVlstnosti.Length == 0)
+            DataRow[] myProperties = GetMyAllProperties().Select("CODE IN ('" + aPropertyCode + "')");
+            if (myProperties.Length == 0)
                 return null;
 
             string myValueName = string.Empty;
@@ -193,7 +193,7 @@ namespace EldeRio
                 default:
                     return null;
             }
-            return myVlstnosti[0][myValueName];
+            return myProperties[0][myValueName];
         }
     }
 }
