@@ -358,7 +358,7 @@ namespace EldeRio
                                 {
                                     long vFrequency = Convert.ToInt64(aShiftCovenantsDetails.Select("ID0 = " + c["IDCORPLIMITPARTNERCOVENANT"].ToString() + " AND COLUMNNAME = 'IDCHECKFREQ'")[0]["ORIGINALNVALUE"]);
 
-                                    vReturn.Append(DataCore.GetListItemName(aDb, "C_TC_COVFREQ", Convert.ToInt64(vFrequency), aCodeLanguage) + " ");
+                                    vReturn.Append(DataCore.GetListItemName(aDb, "C_TC_COVFREQ", vFrequency, aCodeLanguage) + " ");
                                     if (DataCore.GetListItemCode(aDb, "C_TC_COVFREQ", vFrequency) == "C_TC_CF5")
                                     {
                                         if (aShiftCovenantsDetails.Select("ID0 = " + c["IDCORPLIMITPARTNERCOVENANT"].ToString() + " AND COLUMNNAME = 'CHECKDATE'").Length != 0)

@@ -80,7 +80,7 @@ namespace EldeRio
         public void Substitute()
         {
             mDocxService.Susbstitute2(this.mSessionId, mKeyValue);
-            mKeyValue = GetNewKeyValuesTable(); ;
+            mKeyValue = GetNewKeyValuesTable();
         }
 
         public void AddText(string aPlaceMark, string aText)

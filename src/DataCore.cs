@@ -19,7 +19,7 @@ namespace EldeRio
 
 			ParameterCollection pm = new ParameterCollection(aDb);
 			pm.AddLong("IDAP", aIdApprovalProcedure);
-			return aDb.GetLongResult(SQL, pm) > 0 ? true : false;
+			return aDb.GetLongResult(SQL, pm) > 0;
 		}
 
 		public static long GetApprovedDocumentId(DBLib aDb, long aIdFolder, long aIdApprovalProcedure, string aDocumentTypeCode)
@@ -133,7 +133,6 @@ namespace EldeRio
 				ParameterCollection pm = new ParameterCollection(aDb);
 				pm.AddString("GROUPCODE", aListGroupCode);
 				pm.AddString("LISTCODE", aListCode);
-				DataTable dt = new DataTable();
 				return aDb.GetLongResult(SQL, pm);
 			}
 			catch (Exception) { }
@@ -893,9 +892,7 @@ namespace EldeRio
 		static private DataTable GetDistinctRecords(DataTable dt)
 		{
 			var selectedColumns = dt.Columns.Cast<DataColumn>().Select(x => x.ColumnName).ToArray();
-			DataTable dtResult = new DataTable();
-			dtResult = dt.DefaultView.ToTable(true, selectedColumns);
-			return dtResult;
+			return dt.DefaultView.ToTable(true, selectedColumns);
 		}
 
 		public static bool GetLimitCollateralsShifts2(DBLib aDb, long aIdDocumentItem, long aIdShiftType, out DataTable aCollateralsShifts, out DataTable aCollateralsRelShifts, out DataTable aCollateralsAttrShifts)

@@ -23,7 +23,7 @@ namespace EldeRio
 
     private DOCX GetWord(string SessionID) {
       try {
-        DOCX Doc = (DOCX)DocxCache[SessionID];
+        DOCX Doc = DocxCache[SessionID];
         if (Doc != null)
           return Doc;
         else
@@ -108,8 +108,7 @@ namespace EldeRio
     }
 
     public bool CheckBookMarks(string SessionID, string[] names) {
-      var lRet = GetWord(SessionID).CheckBookmarks(names);
-      return lRet;
+      return GetWord(SessionID).CheckBookmarks(names);
     }
 
     public void InsertBeforePlacemark(string SessionID, string SessionIDBookMark, string BookMark, string PlaceMark) {

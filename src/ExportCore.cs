@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Mail;
 using System.Text;
-using EldeRio;
 
 namespace EldeRio
 {
@@ -71,8 +70,7 @@ namespace EldeRio
 
 			WriteBytesToTemp(lFileContent, aPath, lFileName, aLog);
 
-			string retFile = Path.Combine(aPath, lFileName);
-			return retFile;
+			return Path.Combine(aPath, lFileName);
 		}
 
 		//===============================================================================
@@ -86,9 +84,7 @@ namespace EldeRio
 
 			byte[] lFileContent = GetUSDocFileContent(aDb, aIdUSDoc, out lFileName, aLog);
 
-			byte[] lDocCont = RB.Isor.Common.Pdf.PdfUtils.PrintFileToPdf(lFileContent, Path.GetExtension(lFileName));
-
-			return lDocCont;
+			return RB.Isor.Common.Pdf.PdfUtils.PrintFileToPdf(lFileContent, Path.GetExtension(lFileName));
 		}
 
 
@@ -127,9 +123,7 @@ namespace EldeRio
       if (lForbPdf.Length != 0)
         lPdfDocuments.Enqueue(lForbPdf);
 
-      byte[] lDocCombinedCont = MergePdfDocuments(lPdfDocuments, aDeleteTemps);
-
-      return lDocCombinedCont;
+      return MergePdfDocuments(lPdfDocuments, aDeleteTemps);
 		}
 
 		//===============================================================================
@@ -454,9 +448,7 @@ namespace EldeRio
 
 			byte[] lFileContent = GetUSDocFileContent(aDb, aIdUSDoc, out lFileName, aLog);
 
-			byte[] lDocCont = RB.Isor.Common.Pdf.PdfUtils.PrintExcelSheetToPdf(lFileContent, aSheetIndex);
-
-			return lDocCont;
+			return RB.Isor.Common.Pdf.PdfUtils.PrintExcelSheetToPdf(lFileContent, aSheetIndex);
 		}
 
   }

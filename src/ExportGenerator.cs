@@ -47,17 +47,14 @@ namespace EldeRio
 
 					// vytvoření pracovního adresáře tmp
 					DateTime	now	 = DateTime.Now;
-					DateTime	ApprovalDate   = DataCore.IsMainApprovalProcedureApproved(mDb_ESSRCB, er.IdApprovalProcedure) == true ? DataCore.GetApprovalDate(mDb_ESSRCB, er.IdApprovalProcedure).Value : now;
+					DateTime	ApprovalDate   = DataCore.IsMainApprovalProcedureApproved(mDb_ESSRCB, er.IdApprovalProcedure) ? DataCore.GetApprovalDate(mDb_ESSRCB, er.IdApprovalProcedure).Value : now;
 					string tAppTempDir = Path.Combine(lAppDir, @"temp/" + er.IdFolder.ToString() + "_" + now.Ticks + @"/"); 
 					Directory.CreateDirectory(tAppTempDir.Remove(tAppTempDir.Length - 1));
-					// cesta k adresáři s images
-					string lTempDir  = Path.Combine(lAppDir, @"images\");
 
 					byte[] lBytes;
 					Queue  lExportQueue;
 			
 					// export ve formátu PDF
-					bool	localized = er.ExportType.Contains("LOC");
 					string  ExportLanguageShortcut = string.Empty;
 					switch (er.ExportFormat + "_" + er.ExportType)
 					{

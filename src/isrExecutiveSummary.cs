@@ -158,7 +158,7 @@ namespace EldeRio
                 string SQL = "SELECT V.NUMERICVALUE, V.DATEVALUE, V.STRINGVALUE, V.BOOLEANVALUE, V.TEXTVALUE, P.IDPROPERTY, P.CODE "
                     + "FROM ID_VALUE V JOIN ID_PROPERTY P ON (P.IDPROPERTY = V.IDPROPERTY) WHERE IDDOCUMENT = "
                     + mID.ToString() + " AND SYSDATE BETWEEN VALIDFROM AND VALIDTO";
-                mDb.FillDataTable(mObjectProperties, SQL, (ParameterCollection)null);
+                mDb.FillDataTable(mObjectProperties, SQL, null);
             }
             return mObjectProperties;
         }
