@@ -439,7 +439,7 @@ namespace EldeRio
                         }
                         else
                         {
-                            vReturn.Append("- detail ukazatele nebyl uživatelem vyplněn");
+                            vReturn.Append(aCodeLanguage == "CZ" ? "- detail ukazatele nebyl uživatelem vyplněn" : "- covenant detail wasn't saved by user");
                         }
                         vReturn.Append("\n");
                     }
@@ -474,7 +474,7 @@ namespace EldeRio
                         }
                         else
                         {
-                            vReturn.Append("- detail ukazatele nebyl uživatelem vyplněn");
+                            vReturn.Append(aCodeLanguage == "CZ" ? "- detail ukazatele nebyl uživatelem vyplněn" : "- covenant detail wasn't saved by user");
                         }
 
                         vReturn.Append(") \n");

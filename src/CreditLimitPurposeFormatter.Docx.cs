@@ -328,7 +328,8 @@ namespace EldeRio
                 lTmpFilePath = exportCore.WriteUSDocToFile(aDb, aTmpPath, Convert.ToInt64(row["IDUSDOC"]), aLog);
 
                 lExFile = new ExcelFile(lTmpFilePath);
-
+                try
+                {
                 aDocx.AddText("RRW", "[TACbu]" + lExFile.GetCellValue(3, 1, 1) + "[N]");
                 aDocx.AddText("RRW", "[TACi]" +  lExFile.GetCellValue(3, 1, 2) + "[N]");
 
@@ -410,11 +411,14 @@ namespace EldeRio
                 aDocx.SubstituteText("R_R8_2", "[TACb]" + lExFile.GetCellValue(3, 3, 39) + "[N]");
                 aDocx.SubstituteText("R_R8_3", "[TACb]" + lExFile.GetCellValue(3, 4, 39) + "[N]");
                 aDocx.AddText("RRW", " ");
-
+                }
+                finally
+                {
                 lExFile.Dispose();
 
                 if (aDeleteTemps)
                     exportCore.DeleteTmpFile(lTmpFilePath);
+                }
 
             }
 

@@ -42,6 +42,8 @@ namespace EldeRio
                         if (aBold) lReturn.Append("[TACb]");
                         lReturn.Append(DataCore.GetString("Limit_SpecFinancing", aCodeLanguage) + ":");
                         if (aLimit["IDSPECFINANCING"] != DBNull.Value) lReturn.Append(DataCore.GetListItemName(aDb, "C_TC_SPECFIN", Convert.ToInt64(aLimit["IDSPECFINANCING"]), aCodeLanguage));
+                        lReturn.Append("\n");
+                        if (aBold) lReturn.Append("[TACb]");
                         lReturn.Append(DataCore.GetString("Limit_FinInclVat", aCodeLanguage) + ":");
                         lReturn.Append(DataCore.GetYesNoValue(aLimit["FININCLVAT"].ToString(), aCodeLanguage));
                         break;

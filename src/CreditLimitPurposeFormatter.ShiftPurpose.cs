@@ -137,7 +137,8 @@ namespace EldeRio
                                 s.Append(aShifts.Select("COLUMNNAME = 'SPECREFCREDIT' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString());
                             else
                                 s.Append(aLimit["SPECREFCREDIT"].ToString());
-                            if (aLimit["IDREFINPURPREL"] != DBNull.Value && DataCore.GetListItemCode(aDb, "C_TC_REFINPREL", Convert.ToInt64(aLimit["IDREFINPURPREL"])) == "C_TC_REFINPREL_01")
+                            object lRefinPurpRel = aShifts.Select("COLUMNNAME = 'IDREFINPURPREL' AND IDSHIFTTYPE = " + aShiftType.ToString()).Length > 0 ? aShifts.Select("COLUMNNAME = 'IDREFINPURPREL' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALNVALUE"] : aLimit["IDREFINPURPREL"];
+                            if (lRefinPurpRel != DBNull.Value && DataCore.GetListItemCode(aDb, "C_TC_REFINPREL", Convert.ToInt64(lRefinPurpRel)) == "C_TC_REFINPREL_01")
                             {
                                 s.Append("\n");
                                 s.Append(DataCore.GetString("Limit_SpecOtherDrawdown", aCodeLanguage) + ":");
@@ -285,7 +286,8 @@ namespace EldeRio
                                     s.Append(aShifts.Select("COLUMNNAME = 'SPECREFCREDIT' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALSVALUE"].ToString());
                                 else
                                     s.Append(aLimit["SPECREFCREDIT"].ToString());
-                                if (aLimit["IDREFINPURPREL"] != DBNull.Value && DataCore.GetListItemCode(aDb, "C_TC_REFINPREL", Convert.ToInt64(aLimit["IDREFINPURPREL"])) == "C_TC_REFINPREL_01")
+                                object lRefinPurpRel = aShifts.Select("COLUMNNAME = 'IDREFINPURPREL' AND IDSHIFTTYPE = " + aShiftType.ToString()).Length > 0 ? aShifts.Select("COLUMNNAME = 'IDREFINPURPREL' AND IDSHIFTTYPE = " + aShiftType.ToString())[0]["ORIGINALNVALUE"] : aLimit["IDREFINPURPREL"];
+                                if (lRefinPurpRel != DBNull.Value && DataCore.GetListItemCode(aDb, "C_TC_REFINPREL", Convert.ToInt64(lRefinPurpRel)) == "C_TC_REFINPREL_01")
                                 {
                                     s.Append("\n");
                                     s.Append(DataCore.GetString("Limit_SpecOtherDrawdown", aCodeLanguage) + ":");

@@ -41,6 +41,7 @@ namespace EldeRio
 									   "; IdFolder:" + er.IdFolder.ToString() + 
 									   "; IdApprovalProcedure:" + er.IdApprovalProcedure.ToString()  + ")");
 				}
+				string tAppTempDir = null;
 				try
 				{	
 					string lAppDir = ExportCore.GetAppDirPath();
@@ -48,7 +49,7 @@ namespace EldeRio
 					// vytvoření pracovního adresáře tmp
 					DateTime	now	 = DateTime.Now;
 					DateTime	ApprovalDate   = DataCore.IsMainApprovalProcedureApproved(mDb_ESSRCB, er.IdApprovalProcedure) ? DataCore.GetApprovalDate(mDb_ESSRCB, er.IdApprovalProcedure).Value : now;
-					string tAppTempDir = Path.Combine(lAppDir, @"temp/" + er.IdFolder.ToString() + "_" + now.Ticks + @"/"); 
+					tAppTempDir = Path.Combine(lAppDir, @"temp/" + er.IdFolder.ToString() + "_" + now.Ticks + @"/"); 
 					Directory.CreateDirectory(tAppTempDir.Remove(tAppTempDir.Length - 1));
 
 					byte[] lBytes;
@@ -132,6 +133,8 @@ namespace EldeRio
 						mLog.Write("*********************************");
 					}
 					er.exportCore.SaveFailedExport(mDb_ESSRCB, er.IdExport, e.Message + "\n" + e.StackTrace);	
+					if (mDeleteTemps && Directory.Exists(tAppTempDir))
+						Directory.Delete(tAppTempDir.Remove(tAppTempDir.Length - 1), true);
 				}
 			}
 		}
